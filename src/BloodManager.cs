@@ -1,4 +1,3 @@
-using LorreNor.KingSwing.Debug;
 namespace LorreNor.KingSwing {
     #region Using Statements
     using System;

@@ -9,8 +9,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using LorreNor.KingSwing.Audio;
 using LorreNor.KingSwing.HighScores;
 using LorreNor.KingSwing.Input;
-using LorreNor.KingSwing.Screens;
-using LorreNor.KingSwing.States;
 using LorreNor.KingSwing.UI;
 using Color = Microsoft.Xna.Framework.Color;
 using SysMath = System.Math;

@@ -12,15 +12,7 @@ using LorreNor.KingSwing.DebugTools;
 using LorreNor.KingSwing.HighScores;
 using LorreNor.KingSwing.Input;
 using LorreNor.KingSwing.Net;
-using LorreNor.KingSwing.Storage;
-using LorreNor.KingSwing.Display;
 using LorreNor.KingSwing.UI;
-
-using FarseerPhysics;
-using FarseerPhysics.Factories;
-using FarseerPhysics.Common;
-using FarseerPhysics.Controllers;
-using FarseerPhysics.Common.Decomposition;
 
 using Matrix = Microsoft.Xna.Framework.Matrix;
 

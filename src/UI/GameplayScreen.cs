@@ -12,7 +12,6 @@ using Farseer.Factories;
 using Farseer.Common;
 using Farseer.Common.Decomposition;
 
-using Divergent;
 
 namespace LorreNor.KingSwing.UI
 {

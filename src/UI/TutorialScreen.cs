@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
-using Divergent;
 using LorreNor.KingSwing.Input;
 
 namespace LorreNor.KingSwing.UI
