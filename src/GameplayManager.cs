@@ -282,7 +282,7 @@ namespace LorreNor.KingSwing
 	                }
 					// The trial limit only triggers while the rope is idle, so a swing in progress
 					// is never cut off.
-					if(Guide.IsTrialMode && sRope.State == RopeState.Idle && sDistanceTraveled > TrialDistanceLimit) 
+					if(Guide.IsTrialMode && sRope.State == RopeState.None && sDistanceTraveled > TrialDistanceLimit) 
 					{
 						sState = State.TrialLimit;
 						sSelectedIndex = 0;
@@ -371,7 +371,7 @@ namespace LorreNor.KingSwing
 				{
 					if(InputManager.IsPressed("Action") && sRope.State != RopeState.Shooting && sRope.State != RopeState.Retracting) 
 					{
-						bool dontCareAboutRope = Guide.IsTrialMode ? sDistanceTraveled > TrialDistanceLimit && sRope.State == RopeState.Idle : false;
+						bool dontCareAboutRope = Guide.IsTrialMode ? sDistanceTraveled > TrialDistanceLimit && sRope.State == RopeState.None : false;
 						// Fires only when the rope is neither shooting nor retracting. With
 						// limited ropes and none left, the press is refused unless the count is
 						// exactly zero and the rope is connected, so the last rope can still be
@@ -382,7 +382,7 @@ namespace LorreNor.KingSwing
 							Vector2 position = gamepad.CurrentState.LeftStickPosition;
 							// A rope is only spent when an idle rope is fired with the stick held;
 							// with a centered stick the toggle still runs but costs nothing.
-							if(sRope.State == RopeState.Idle && position != Vector2.Zero) 
+							if(sRope.State == RopeState.None && position != Vector2.Zero) 
 							{
 								if(HasLimitedRopes)
 									sRopesRemaining--;
@@ -890,7 +890,7 @@ namespace LorreNor.KingSwing
 				// seconds and 10 ropes.
 				sLives = 5;
 			}
-			if(sRope.State != RopeState.Idle)
+			if(sRope.State != RopeState.None)
 				sRope.Remove();
 			// Update the world once so the bodies can be detected again right after the reset
 			sWorld.Step(0.0333333f);
@@ -931,7 +931,7 @@ namespace LorreNor.KingSwing
 		public static void KillPlayer() 
 		{
 			Player.Kill();
-			if(sRope.State != RopeState.Idle)
+			if(sRope.State != RopeState.None)
 				sRope.Remove();
 			// Lives stop at -1, which Update reads as no respawns left.
 			sLives = Math.Max(sLives - 1, -1);

@@ -272,7 +272,7 @@ namespace LorreNor.KingSwing {
             mSpriteBatch.Draw( texture, position, null, color, rotation, Vector2.Zero, scale, SpriteEffects.None, 0.0f );
         }
 
-        public void DrawTexture( Texture texture, Color tint, Vector2 position, float rotation, Vector2 scale, Vector2 origin, SpriteEffects effects, float depth ) {
+        public void DrawTexture( Texture texture, Color tint, Vector2 position, float rotation, Vector2 scale, Vector2 origin, SpriteEffects effects, float depth = 0 ) {
             CheckSpriteBatchState();
             mSpriteBatch.Draw( texture, position, null, tint, rotation, origin, scale, effects, depth );
         }

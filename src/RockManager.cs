@@ -812,7 +812,7 @@ namespace LorreNor.KingSwing
 										// Advance
 										lAdvance += lDelta;
 
-										lRocks.Add(new Rock(this, new Vector2(lLast.Position.X + lAdvance, 23.04f + lYOffset), lLarge ? RockType.MediumLarge : RockType.MediumSmall));
+										lRocks.Add(new Rock(this, new Vector2(lLast.Position.X + lAdvance, 23.04f + lYOffset), lLarge ? RockType.Small : RockType.SmallAlt));
 									}
 									else if (type == RockGroupType.BreatherAlt)
 									{
@@ -852,7 +852,7 @@ namespace LorreNor.KingSwing
 										// Advance
 										lAdvance += lDelta;
 										
-										lRocks.Add(new Rock(this, new Vector2(lLast.Position.X + lAdvance, 15.84f + lYOffset), lLarge ? RockType.MediumLarge : RockType.MediumSmall));
+										lRocks.Add(new Rock(this, new Vector2(lLast.Position.X + lAdvance, 15.84f + lYOffset), lLarge ? RockType.Small : RockType.SmallAlt));
 									}
 									else if (type == RockGroupType.High
 										|| type == RockGroupType.HighAlt)
@@ -871,7 +871,7 @@ namespace LorreNor.KingSwing
 										// Advance
 										lAdvance += lDelta;
 
-										lRocks.Add(new Rock(this, new Vector2(lLast.Position.X + lAdvance, 15.84f + lYOffset), lLarge ? RockType.LargeHigh : RockType.LargeHighAlt));
+										lRocks.Add(new Rock(this, new Vector2(lLast.Position.X + lAdvance, 15.84f + lYOffset), lLarge ? RockType.Tiny : RockType.TinyAlt));
 									}
 									else if (type == RockGroupType.Alt)
 									{

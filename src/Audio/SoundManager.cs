@@ -91,7 +91,7 @@ namespace LorreNor.KingSwing.Audio {
             return instance;
         }
 
-        public static SoundInstance PlaySound(Sound sound, bool isLooped, float pan, float pitch) {
+        public static SoundInstance PlaySound(Sound sound, bool isLooped = false, float pan = 0, float pitch = 0) {
             float volume = 0f;
 
             // The volume comes from the slider that matches the sound's type. Any other type plays

@@ -53,7 +53,7 @@ namespace LorreNor.KingSwing.Input
             smKeysPressed.Clear();
             smKeysReleased.Clear();
 
-            foreach (var key in InputManager.KeyEnumCache)
+            foreach (Keys key in InputManager.KeyEnumCache)
             {
                 if (IsPressed(key))
                 {

@@ -4,6 +4,7 @@ namespace LorreNor.KingSwing.UI {
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;
+    using Texture = LorreNor.KingSwing.Texture;
     #endregion
     
     /// <summary>

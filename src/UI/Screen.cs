@@ -5,6 +5,7 @@ namespace LorreNor.KingSwing.UI {
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;
+    using Texture = LorreNor.KingSwing.Texture;
     using LorreNor.KingSwing.Audio;
     #endregion
     

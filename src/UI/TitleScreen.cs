@@ -6,6 +6,7 @@ namespace LorreNor.KingSwing.UI
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Graphics;
+    using Texture = LorreNor.KingSwing.Texture;
     using Microsoft.Xna.Framework.Content;
     using LorreNor.KingSwing.Input;
     using LorreNor.KingSwing.Audio;
