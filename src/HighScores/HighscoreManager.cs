@@ -69,9 +69,9 @@ namespace LorreNor.KingSwing.HighScores
         {
             TopScoreEntry[] entries = new TopScoreEntry[pageSize];
             // Each table takes two list slots: the local list at the table value and the online
-            // list at the next slot. Any filter uses the second slot.
+            // list at the next slot. Any filter but Local uses the second slot.
             int index = (int)table;
-            if (filter != HighscoreTableFilter.None)
+            if (filter != HighscoreTableFilter.Local)
             {
                 index++;
             }
@@ -93,7 +93,7 @@ namespace LorreNor.KingSwing.HighScores
         {
 
             int index = (int)table;
-            if (filter != HighscoreTableFilter.None)
+            if (filter != HighscoreTableFilter.Local)
             {
                 index++;
             }
