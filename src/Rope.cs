@@ -147,11 +147,13 @@ namespace LorreNor.KingSwing
                             // check for connection to rope at this new length
                             Vector2 startWorldOrigin = p.GrappleOrigin;
                             Vector2 dir = mDestination - startWorldOrigin;
-                            // Pushes mDestination farther out by MaxRopeLength times the
-                            // unnormalized dir on each step, so the search ray keeps the aim.
+                            dir.Normalize();
+                            // Keeps mDestination MaxRopeLength out along the aim from the current
+                            // origin, so the search ray keeps the aim as the player moves.
                             mDestination = startWorldOrigin + dir * MaxRopeLength;
                             world.RayCast(SearchRayCallback, startWorldOrigin, mDestination);
-                            // dir here is not normalized, so these points scale with its length.
+                            // dir is unit length, so these points lie at the old and new rope
+                            // lengths along the aim.
                             Vector2 beginPt = startWorldOrigin + dir * lastRopeLength;
                             Vector2 endPt = startWorldOrigin + dir * mRopeLength;
 
