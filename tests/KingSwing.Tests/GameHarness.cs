@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using LorreNor.KingSwing;
+using LorreNor.KingSwing.UI;
+using Stubs.Gamepad;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LorreNor.KingSwing.Tests
+{
+    /// <summary>
+    /// Runs the one KingSwing instance as Program.Main does (Run: Initialize, LoadContent, the game
+    /// loop) on a thread of its own, which owns the GL context, with the virtual pad attached.
+    /// Tests hand their steps to a probe component that runs them inside the game loop.
+    /// </summary>
+    public static class GameHarness
+    {
+        #region Fields
+
+        private static readonly object sLock = new object();
+        private static readonly ConcurrentQueue<Action> sSteps = new ConcurrentQueue<Action>();
+        private static KingSwing sGame;
+        private static Exception sFailure;
+        private static bool sTitlePassed;
+
+        /// <summary>
+        /// The top screen's name each time it changed, from the first frame on.
+        /// </summary>
+        public static readonly List<string> ScreenHistory = new List<string>();
+
+        /// <summary>
+        /// The loading screen's bar width over the frames it was drawn, read by the probe.
+        /// </summary>
+        public static readonly List<float> LoadingProgress = new List<float>();
+
+        /// <summary>
+        /// XDG_CONFIG_HOME of the test run: the save device writes under it.
+        /// </summary>
+        public static string ConfigFolder { get; private set; }
+
+        #endregion
+
+        #region Game
+
+        /// <summary>
+        /// Starts the game once and waits until its title screen shows.
+        /// </summary>
+        public static KingSwing Start()
+        {
+            lock (sLock)
+            {
+                if (sGame == null)
+                {
+                    ConfigFolder = Path.Combine(Path.GetTempPath(), "kingswing-tests-" + Guid.NewGuid().ToString("N"));
+                    Directory.CreateDirectory(ConfigFolder);
+                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigFolder);
+
+                    ManualResetEventSlim created = new ManualResetEventSlim();
+                    Thread thread = new Thread(() =>
+                    {
+                        try
+                        {
+                            sGame = new KingSwing();
+                            sGame.Components.Add(new Probe(sGame));
+                            created.Set();
+                            sGame.Run();
+                        }
+                        catch (Exception e)
+                        {
+                            sFailure = e;
+                            created.Set();
+                        }
+                    });
+                    thread.IsBackground = true;
+                    thread.Start();
+                    created.Wait();
+                    if (sFailure != null)
+                        throw sFailure;
+                    VirtualGamepad.Attach();
+                }
+            }
+            WaitFor(() => TopScreenName == "Title", 180, "the title screen");
+            return sGame;
+        }
+
+        /// <summary>
+        /// Presses Start on the title screen once, which the title takes only once.
+        /// </summary>
+        public static void PassTitle()
+        {
+            Start();
+            lock (sLock)
+            {
+                if (!sTitlePassed)
+                {
+                    WaitActive("Title");
+                    VirtualGamepad.Press(Buttons.Start);
+                    WaitActive("Main Menu");
+                    sTitlePassed = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs a step inside the game loop and returns its result.
+        /// </summary>
+        public static T OnGame<T>(Func<T> step)
+        {
+            TaskCompletionSource<T> result = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            sSteps.Enqueue(() =>
+            {
+                try
+                {
+                    result.SetResult(step());
+                }
+                catch (Exception e)
+                {
+                    result.SetException(e);
+                }
+            });
+            if (!result.Task.Wait(TimeSpan.FromSeconds(30)))
+                throw new TimeoutException("the game loop did not run the step", sFailure);
+            return result.Task.Result;
+        }
+
+        public static void OnGame(Action step)
+        {
+            OnGame(() => { step(); return true; });
+        }
+
+        /// <summary>
+        /// Waits until the condition, checked inside the game loop, holds.
+        /// </summary>
+        public static void WaitFor(Func<bool> condition, double seconds, string what)
+        {
+            DateTime deadline = DateTime.Now.AddSeconds(seconds);
+            while (!OnGame(condition))
+            {
+                if (DateTime.Now > deadline)
+                    Assert.Fail("timed out waiting for " + what + "; screens: " + string.Join(", ", ScreenHistory));
+                Thread.Sleep(10);
+            }
+        }
+
+        public static string TopScreenName
+        {
+            get { return UIManager.sActiveScreens.Count > 0 ? UIManager.sActiveScreens[UIManager.sActiveScreens.Count - 1].Name : null; }
+        }
+
+        /// <summary>
+        /// Waits until the named screen is on top and takes input.
+        /// </summary>
+        public static void WaitActive(string screen, double seconds = 20)
+        {
+            WaitFor(() => TopScreenName == screen && UIManager.sActiveScreens[UIManager.sActiveScreens.Count - 1].ScreenState == ScreenState.Active, seconds, screen);
+        }
+
+        /// <summary>
+        /// Puts the named screen alone on the stack, as a screen's exit does, and waits for it.
+        /// </summary>
+        public static Screen ShowOnly(string screen)
+        {
+            PassTitle();
+            Screen shown = OnGame(() =>
+            {
+                UIManager.sActiveScreens.Clear();
+                Screen found = AssetManager.Find<Screen>(screen);
+                UIManager.ShowScreen(found);
+                return found;
+            });
+            WaitActive(screen);
+            return shown;
+        }
+
+        /// <summary>
+        /// Presses a pad button and waits a few frames for the game to take it.
+        /// </summary>
+        public static void Press(Buttons button)
+        {
+            VirtualGamepad.Press(button);
+            Frames(3);
+        }
+
+        /// <summary>
+        /// Waits for the given number of game frames.
+        /// </summary>
+        public static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                OnGame(() => true);
+        }
+
+        #endregion
+
+        #region Private state
+
+        /// <summary>
+        /// Reads a static field of GameplayManager that the game keeps private.
+        /// </summary>
+        public static T Gameplay<T>(string field)
+        {
+            return (T)GameplayField(field).GetValue(null);
+        }
+
+        public static void SetGameplay(string field, object value)
+        {
+            GameplayField(field).SetValue(null, value);
+        }
+
+        /// <summary>
+        /// The name of GameplayManager's private state: Running, Paused, Gameover, TrialLimit...
+        /// </summary>
+        public static string GameplayState
+        {
+            get { return GameplayField("sState").GetValue(null).ToString(); }
+        }
+
+        private static FieldInfo GameplayField(string field)
+        {
+            return typeof(GameplayManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+        }
+
+        #endregion
+
+        #region Probe
+
+        /// <summary>
+        /// The tests' component inside the game loop: runs their steps and records what shows.
+        /// </summary>
+        private class Probe : GameComponent
+        {
+            public Probe(Game game)
+                : base(game)
+            {
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                string top = TopScreenName;
+                if (top != null && (ScreenHistory.Count == 0 || ScreenHistory[ScreenHistory.Count - 1] != top))
+                    ScreenHistory.Add(top);
+                if (top == "Loading")
+                {
+                    FieldInfo progress = typeof(LoadingScreen).GetField("mRockGenerationProgress", BindingFlags.Instance | BindingFlags.NonPublic);
+                    LoadingProgress.Add((float)progress.GetValue(UIManager.sActiveScreens[0]));
+                }
+
+                Action step;
+                while (sSteps.TryDequeue(out step))
+                    step();
+            }
+        }
+
+        #endregion
+    }
+}
