@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using LorreNor.KingSwing;
 using LorreNor.KingSwing.UI;
@@ -178,6 +179,44 @@ namespace LorreNor.KingSwing.Tests
             });
             WaitActive(screen);
             return shown;
+        }
+
+        /// <summary>
+        /// Starts a run from the modes menu with the pad: mode 0 Endless, 1 Time Attack, 2 Ropes
+        /// (moving off Endless needs the full game), then day or night, and waits for the run.
+        /// </summary>
+        public static void StartRun(int mode, bool night)
+        {
+            PassTitle();
+            OnGame(() => ((ModesMenuScreen)AssetManager.Find<Screen>("Modes Menu")).Reset());
+            ShowOnly("Modes Menu");
+            for (int i = 0; i < mode; i++)
+                Press(Buttons.DPadDown);
+            Press(Buttons.A);
+            // The list slides over to the day and night choice.
+            Thread.Sleep(500);
+            if (night)
+                Press(Buttons.DPadRight);
+            Press(Buttons.A);
+            WaitActive(new[] { "Endless", "TimeAttack", "Ropes" }[mode]);
+        }
+
+        /// <summary>
+        /// Turns the trial off until the returned object is disposed: a test's own call, as
+        /// XNA's Guide.SimulateTrialMode is.
+        /// </summary>
+        public static IDisposable FullGame()
+        {
+            Guide.SimulateTrialMode = false;
+            return new TrialRestorer();
+        }
+
+        private class TrialRestorer : IDisposable
+        {
+            public void Dispose()
+            {
+                Guide.SimulateTrialMode = true;
+            }
         }
 
         /// <summary>
