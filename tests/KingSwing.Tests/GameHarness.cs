@@ -86,9 +86,9 @@ namespace LorreNor.KingSwing.Tests
                     if (sFailure != null)
                         throw sFailure;
                     VirtualGamepad.Attach();
+                    WaitFor(() => TopScreenName == "Title", 180, "the title screen");
                 }
             }
-            WaitFor(() => TopScreenName == "Title", 180, "the title screen");
             return sGame;
         }
 
