@@ -95,9 +95,9 @@ namespace LorreNor.KingSwing.Tests
         /// <summary>
         /// Presses Start on the title screen once, which the title takes only once.
         /// </summary>
-        public static void PassTitle()
+        public static KingSwing PassTitle()
         {
-            Start();
+            KingSwing game = Start();
             lock (sLock)
             {
                 if (!sTitlePassed)
@@ -108,6 +108,7 @@ namespace LorreNor.KingSwing.Tests
                     sTitlePassed = true;
                 }
             }
+            return game;
         }
 
         /// <summary>

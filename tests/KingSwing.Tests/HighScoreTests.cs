@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
@@ -35,7 +34,7 @@ namespace LorreNor.KingSwing.Tests
         [Fact]
         public void GameOverScoreIsSavedAndReadBackByTheNextStart()
         {
-            PastTitle();
+            GameHarness.PassTitle();
             HighscoreManager scores = KingSwing.ScoreManager;
             int score = GameHarness.OnGame(() =>
             {
@@ -60,7 +59,7 @@ namespace LorreNor.KingSwing.Tests
         [Fact]
         public void BrokenFileGivesFreshTables()
         {
-            PastTitle();
+            GameHarness.PassTitle();
             GameHarness.OnGame(() => KingSwing.ScoreManager.SaveHighscores());
             try
             {
@@ -197,7 +196,7 @@ namespace LorreNor.KingSwing.Tests
         /// </summary>
         private HighscoreManager NewManager(bool load)
         {
-            mGame = PastTitle();
+            mGame = GameHarness.PassTitle();
             HighscoreManager manager = GameHarness.OnGame(() =>
             {
                 List<IGameComponent> before = mGame.Components.ToList();
@@ -210,17 +209,6 @@ namespace LorreNor.KingSwing.Tests
             if (load)
                 GameHarness.WaitFor(() => manager.mScores != null, 10, "the scores to load");
             return manager;
-        }
-
-        /// <summary>
-        /// Passes the title once and gives the running game. GameHarness.Start (so PassTitle too)
-        /// waits for the title screen at every call, so it is called only while the title shows.
-        /// </summary>
-        private static KingSwing PastTitle()
-        {
-            if (GameHarness.ConfigFolder == null || !GameHarness.OnGame(() => GameHarness.ScreenHistory.Contains("Main Menu")))
-                GameHarness.PassTitle();
-            return (KingSwing)typeof(HighscoreManager).GetField("mGame", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(KingSwing.ScoreManager);
         }
 
         public void Dispose()
