@@ -165,7 +165,7 @@ namespace EasyStorage
         {
             try
             {
-                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), containerName);
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), containerName);
                 Directory.CreateDirectory(folder);
                 using (FileStream stream = new FileStream(Path.Combine(folder, fileName), mode))
                 {
