@@ -33,6 +33,11 @@ namespace LorreNor.KingSwing.Tests
         private static bool sTitlePassed;
 
         /// <summary>
+        /// How long a wait may take before it fails, in wall-clock seconds.
+        /// </summary>
+        private const double Patience = 60;
+
+        /// <summary>
         /// The top screen's name each time it changed, from the first frame on.
         /// </summary>
         public static readonly List<string> ScreenHistory = new List<string>();
@@ -86,7 +91,7 @@ namespace LorreNor.KingSwing.Tests
                     if (sFailure != null)
                         throw sFailure;
                     VirtualGamepad.Attach();
-                    WaitFor(() => TopScreenName == "Title", 180, "the title screen");
+                    WaitFor(() => TopScreenName == "Title", "the title screen", 180);
                 }
             }
             return sGame;
@@ -103,7 +108,7 @@ namespace LorreNor.KingSwing.Tests
                 if (!sTitlePassed)
                 {
                     WaitActive("Title");
-                    VirtualGamepad.Press(Buttons.Start);
+                    Press(Buttons.Start);
                     WaitActive("Main Menu");
                     sTitlePassed = true;
                 }
@@ -139,16 +144,33 @@ namespace LorreNor.KingSwing.Tests
         }
 
         /// <summary>
-        /// Waits until the condition, checked inside the game loop, holds.
+        /// Waits until the condition holds, checked inside the game loop on every frame, so that a
+        /// state the game passes through is seen however fast or slow the frames come. The deadline
+        /// only bounds a failing wait: slow frames make game time fall behind wall time.
         /// </summary>
-        public static void WaitFor(Func<bool> condition, double seconds, string what)
+        public static void WaitFor(Func<bool> condition, string what, double seconds = Patience)
         {
-            DateTime deadline = DateTime.Now.AddSeconds(seconds);
-            while (!OnGame(condition))
+            TaskCompletionSource<bool> held = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Action check = null;
+            check = () =>
             {
-                if (DateTime.Now > deadline)
-                    Assert.Fail("timed out waiting for " + what + "; screens: " + string.Join(", ", ScreenHistory));
-                Thread.Sleep(10);
+                try
+                {
+                    if (condition())
+                        held.TrySetResult(true);
+                    else if (!held.Task.IsCompleted)
+                        sSteps.Enqueue(check);
+                }
+                catch (Exception e)
+                {
+                    held.TrySetException(e);
+                }
+            };
+            sSteps.Enqueue(check);
+            if (!held.Task.Wait(TimeSpan.FromSeconds(seconds)))
+            {
+                held.TrySetCanceled();
+                Assert.Fail("timed out waiting for " + what + "; screens: " + string.Join(", ", ScreenHistory));
             }
         }
 
@@ -160,9 +182,9 @@ namespace LorreNor.KingSwing.Tests
         /// <summary>
         /// Waits until the named screen is on top and takes input.
         /// </summary>
-        public static void WaitActive(string screen, double seconds = 20)
+        public static void WaitActive(string screen)
         {
-            WaitFor(() => TopScreenName == screen && UIManager.sActiveScreens[UIManager.sActiveScreens.Count - 1].ScreenState == ScreenState.Active, seconds, screen);
+            WaitFor(() => TopScreenName == screen && UIManager.sActiveScreens[UIManager.sActiveScreens.Count - 1].ScreenState == ScreenState.Active, screen);
         }
 
         /// <summary>
@@ -195,7 +217,8 @@ namespace LorreNor.KingSwing.Tests
                 Press(Buttons.DPadDown);
             Press(Buttons.A);
             // The list slides over to the day and night choice.
-            Thread.Sleep(500);
+            FieldInfo state = typeof(ModesMenuScreen).GetField("mState", BindingFlags.Instance | BindingFlags.NonPublic);
+            WaitFor(() => state.GetValue(AssetManager.Find<Screen>("Modes Menu")).ToString() == "SelectingTime", "the day and night choice");
             if (night)
                 Press(Buttons.DPadRight);
             Press(Buttons.A);
@@ -221,11 +244,14 @@ namespace LorreNor.KingSwing.Tests
         }
 
         /// <summary>
-        /// Presses a pad button and waits a few frames for the game to take it.
+        /// Presses a pad button, holding it until the game has read it down, and waits a few
+        /// frames for the game to take it.
         /// </summary>
         public static void Press(Buttons button)
         {
-            VirtualGamepad.Press(button);
+            VirtualGamepad.Down(button);
+            Frames(2);
+            VirtualGamepad.Up(button);
             Frames(3);
         }
 
@@ -293,8 +319,10 @@ namespace LorreNor.KingSwing.Tests
                     LoadingProgress.Add((float)progress.GetValue(UIManager.sActiveScreens[0]));
                 }
 
+                // Only the steps queued before this frame: a wait that queues its check again has
+                // it run on the next frame.
                 Action step;
-                while (sSteps.TryDequeue(out step))
+                for (int count = sSteps.Count; count > 0 && sSteps.TryDequeue(out step); count--)
                     step();
             }
         }

@@ -167,7 +167,7 @@ namespace LorreNor.KingSwing.Tests
                 // No console is found here, so a round started ends at the next Update, saving.
                 File.Delete(ScoreFile);
                 GameHarness.OnGame(() => manager.mSyncManager.start(null, manager.mScores));
-                GameHarness.WaitFor(() => File.Exists(ScoreFile), 5, "the round to end with a save");
+                GameHarness.WaitFor(() => File.Exists(ScoreFile), "the round to end with a save");
 
                 // EXIT: stop ends the running round, then calls back (the game's Exit).
                 File.Delete(ScoreFile);
@@ -207,7 +207,7 @@ namespace LorreNor.KingSwing.Tests
                 return made;
             });
             if (load)
-                GameHarness.WaitFor(() => manager.mScores != null, 10, "the scores to load");
+                GameHarness.WaitFor(() => manager.mScores != null, "the scores to load");
             return manager;
         }
 

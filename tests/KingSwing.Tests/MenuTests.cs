@@ -45,8 +45,9 @@ namespace LorreNor.KingSwing.Tests
             Assert.True(GameHarness.OnGame(() => Guide.IsTrialMode));
             GameHarness.WaitActive("Main Menu");
 
-            // The theme (a one second sound) still plays once it has run past its end.
-            Thread.Sleep(1200);
+            // The theme (a two second sound, played in real time) still plays once it has run past
+            // its end.
+            Thread.Sleep(2500);
             Assert.Equal(SoundState.Playing, GameHarness.OnGame(() =>
             {
                 SoundInstance theme = Sounds().Single(s => s.Type == SoundType.Music);
@@ -82,7 +83,7 @@ namespace LorreNor.KingSwing.Tests
                 WaitState(modes, "SelectingTime");
                 GameHarness.Press(Buttons.A);
 
-                GameHarness.WaitFor(() => GameHarness.TopScreenName == "Endless", 10, "the endless run");
+                GameHarness.WaitFor(() => GameHarness.TopScreenName == "Endless", "the endless run");
                 Assert.Equal(GameMode.Endless, GameHarness.OnGame(() => GameplayManager.Mode));
                 Assert.Same(GameHarness.OnGame(() => AssetManager.Find<Screen>("Endless")), GameHarness.OnGame(() => GameplayManager.Owner));
                 Assert.False(GameHarness.OnGame(() => GameplayManager.IsNight));
@@ -108,7 +109,7 @@ namespace LorreNor.KingSwing.Tests
                 GameHarness.Press(Buttons.DPadRight);
                 GameHarness.Press(Buttons.A);
 
-                GameHarness.WaitFor(() => GameHarness.TopScreenName == "TimeAttack", 10, "the time attack run");
+                GameHarness.WaitFor(() => GameHarness.TopScreenName == "TimeAttack", "the time attack run");
                 Assert.Equal(GameMode.TimeAttack, GameHarness.OnGame(() => GameplayManager.Mode));
                 Assert.Same(GameHarness.OnGame(() => AssetManager.Find<Screen>("TimeAttack")), GameHarness.OnGame(() => GameplayManager.Owner));
                 Assert.True(GameHarness.OnGame(() => GameplayManager.IsNight));
@@ -248,7 +249,7 @@ namespace LorreNor.KingSwing.Tests
             string script = Path.Combine(folder, "exit.pad");
             // Over and over: A passes the title, then up and A pick EXIT on the main menu; B backs
             // out of the modes menu should an up come before the menu takes input.
-            File.WriteAllText(script, string.Concat(Enumerable.Repeat("press DPadUp\nwait 0.5\npress A\nwait 3\npress B\nwait 1\n", 40)));
+            File.WriteAllText(script, string.Concat(Enumerable.Repeat("press DPadUp\nwait 0.5\npress A\nwait 3\npress B\nwait 1\n", 60)));
 
             // On a display of its own, so its window does not take the focus from the tests' game.
             ProcessStartInfo info = new ProcessStartInfo("xvfb-run");
@@ -263,7 +264,7 @@ namespace LorreNor.KingSwing.Tests
             {
                 _ = game.StandardOutput.ReadToEndAsync();
                 Task<string> errorsRead = game.StandardError.ReadToEndAsync();
-                bool exited = game.WaitForExit(120000);
+                bool exited = game.WaitForExit(300000);
                 if (!exited)
                     game.Kill(true);
                 string errors = await errorsRead;
@@ -304,7 +305,7 @@ namespace LorreNor.KingSwing.Tests
 
         private static void WaitState(Screen modes, string state)
         {
-            GameHarness.WaitFor(() => Field<object>(modes, "mState").ToString() == state, 5, "the modes menu's " + state);
+            GameHarness.WaitFor(() => Field<object>(modes, "mState").ToString() == state, "the modes menu's " + state);
         }
 
         /// <summary>

@@ -41,25 +41,26 @@ namespace LorreNor.KingSwing.Tests
             {
                 stretch = System.Math.Max(stretch, Vector2.Distance(RopeJoint().WorldAnchorA, RopeJoint().WorldAnchorB) - maxLength);
                 return GameplayManager.Player.Body.LinearVelocity.X > 4;
-            }, 3, "the swing");
+            }, "the swing");
             Assert.True(stretch < 0.05f, "stretched by " + stretch);
 
             // A again releases: the launch impulse speeds the gorilla up and it flies on.
             float before = Game(() => GameplayManager.Player.Body.LinearVelocity.Length());
             float after = 0;
+            bool launching = false;
             VirtualGamepad.Down(Buttons.A);
             GameHarness.WaitFor(() =>
             {
                 after = GameplayManager.Player.Body.LinearVelocity.Length();
+                launching = GameHarness.Gameplay<bool>("sIsLaunching");
                 return GameplayManager.Rope.State == RopeState.Retracting;
-            }, 2, "the release");
+            }, "the release");
             VirtualGamepad.Up(Buttons.A);
             Assert.True(after > before + 1.5f, "speed " + before + " -> " + after);
-            Assert.True(Read<bool>("sIsLaunching"));
+            Assert.True(launching);
             float released = Read<float>("sDistanceTraveled");
-            GameHarness.WaitFor(() => GameplayManager.Rope.State == RopeState.None, 2, "the vine pulled back");
-            GameHarness.Frames(10);
-            Assert.True(Read<float>("sDistanceTraveled") > released);
+            GameHarness.WaitFor(() => GameplayManager.Rope.State == RopeState.None, "the vine pulled back");
+            GameHarness.WaitFor(() => GameHarness.Gameplay<float>("sDistanceTraveled") > released, "the distance to grow");
         }
 
         [Fact]
@@ -68,7 +69,7 @@ namespace LorreNor.KingSwing.Tests
             GameHarness.StartRun(0, false);
             Assert.False(Game(() => GameplayManager.Bird.IsActive));
             GameHarness.OnGame(() => GameHarness.SetGameplay("sElapsedBirdSpawnTime", GameHarness.Gameplay<float>("sBirdSpawnTime") - 0.1f));
-            GameHarness.WaitFor(() => GameplayManager.Bird.IsActive, 5, "the bird");
+            GameHarness.WaitFor(() => GameplayManager.Bird.IsActive, "the bird");
 
             // Aim up and back at the bird, a little ahead of it as it flies forward.
             VirtualGamepad.Stick(-0.7071f, 0.7071f);
@@ -89,18 +90,29 @@ namespace LorreNor.KingSwing.Tests
                 GameplayManager.IsGoreEnabled = true;
                 GameplayManager.Player.Reset(new Vector2(100, 37));
             });
-            GameHarness.WaitFor(() => GameplayManager.Player.IsDead, 3, "the fall into the lake");
+            // The piranhas come when the gorilla reaches the strip above the water, and go again
+            // within a second, so they are looked for on every frame of the fall.
+            bool piranhas = false;
+            GameHarness.WaitFor(() =>
+            {
+                piranhas |= Count(GameplayManager.PiranhaManager, "mClusters") > 0;
+                return GameplayManager.Player.IsDead;
+            }, "the fall into the lake");
             GameHarness.Frames(5);
 
             // Every part of the gorilla touches the water, yet it dies once.
             Assert.Equal(4, Read<int>("sLives"));
             Assert.NotNull(Read<object>("sSplashInstance"));
-            Assert.True(Game(() => Count(GameplayManager.PiranhaManager, "mClusters")) > 0);
+            Assert.True(piranhas);
             Assert.True(Game(() => Count(GameplayManager.BloodManager, "mDroplets")) > 0);
 
             GameHarness.OnGame(() => GameHarness.SetGameplay("sElapsedDeathTime", 2.9f));
-            GameHarness.WaitFor(() => !GameplayManager.Player.IsDead, 2, "the respawn");
-            Vector2 position = Game(() => GameplayManager.Player.Position);
+            Vector2 position = Vector2.Zero;
+            GameHarness.WaitFor(() =>
+            {
+                position = GameplayManager.Player.Position;
+                return !GameplayManager.Player.IsDead;
+            }, "the respawn");
             Assert.Equal(4, Read<int>("sLives"));
             // The respawn is 3 m before the start of a rock group at most 30 m back, high up.
             Assert.InRange(position.X, 60, 100);
@@ -142,7 +154,7 @@ namespace LorreNor.KingSwing.Tests
         private static void PassTrialLimit()
         {
             GameHarness.OnGame(() => GameplayManager.Player.Reset(new Vector2(410, 10)));
-            GameHarness.WaitFor(() => GameHarness.GameplayState == "TrialLimit", 2, "the trial limit");
+            GameHarness.WaitFor(() => GameHarness.GameplayState == "TrialLimit", "the trial limit");
         }
 
         #endregion
@@ -156,15 +168,15 @@ namespace LorreNor.KingSwing.Tests
             {
                 GameHarness.StartRun(1, false);
                 float first = Game(() => GameplayManager.TimeRemaining);
-                GameHarness.Frames(10);
-                Assert.InRange(Game(() => GameplayManager.TimeRemaining), 50, first - 0.05f);
+                Assert.InRange(first, 50, 60);
+                GameHarness.WaitFor(() => GameplayManager.TimeRemaining <= first - 0.05f, "the timer");
 
                 GameHarness.OnGame(() => GameHarness.SetGameplay("sTimeRemaining", 0.05f));
-                GameHarness.WaitFor(() => GameplayManager.Player.IsDead, 2, "the time-out death");
+                GameHarness.WaitFor(() => GameplayManager.Player.IsDead, "the time-out death");
                 Assert.Equal(0f, Game(() => GameplayManager.TimeRemaining));
                 // Time attack has no respawn: the delay leads to game over.
                 GameHarness.OnGame(() => GameHarness.SetGameplay("sElapsedDeathTime", 2.9f));
-                GameHarness.WaitFor(() => GameHarness.GameplayState == "Gameover", 2, "game over");
+                GameHarness.WaitFor(() => GameHarness.GameplayState == "Gameover", "game over");
             }
         }
 
@@ -180,7 +192,7 @@ namespace LorreNor.KingSwing.Tests
                 GameHarness.Frames(2);
                 GameHarness.Press(Buttons.A);
                 Assert.Equal(9, Game(() => GameplayManager.RopesRemaining));
-                GameHarness.WaitFor(() => GameplayManager.Rope.State == RopeState.None, 2, "the vine pulled back");
+                GameHarness.WaitFor(() => GameplayManager.Rope.State == RopeState.None, "the vine pulled back");
 
                 // A centred stick shoots nothing and costs nothing.
                 VirtualGamepad.Stick(0, 0);
@@ -301,9 +313,9 @@ namespace LorreNor.KingSwing.Tests
                 GameHarness.SetGameplay("sLives", 0);
                 GameplayManager.Player.Reset(new Vector2(237, 37));
             });
-            GameHarness.WaitFor(() => GameplayManager.Player.IsDead, 3, "the fall into the lake");
+            GameHarness.WaitFor(() => GameplayManager.Player.IsDead, "the fall into the lake");
             GameHarness.OnGame(() => GameHarness.SetGameplay("sElapsedDeathTime", 2.9f));
-            GameHarness.WaitFor(() => GameHarness.GameplayState == "Gameover", 2, "game over");
+            GameHarness.WaitFor(() => GameHarness.GameplayState == "Gameover", "game over");
             float distance = Read<float>("sDistanceTraveled");
             Assert.InRange(distance, 237, 240);
             Assert.True(Game(() => GameplayManager.PersonalBest) >= distance);
@@ -414,7 +426,7 @@ namespace LorreNor.KingSwing.Tests
         private static void ShootHeldVine()
         {
             VirtualGamepad.Down(Buttons.A);
-            GameHarness.WaitFor(() => GameplayManager.Rope.State == RopeState.Connected, 2, "the vine to connect");
+            GameHarness.WaitFor(() => GameplayManager.Rope.State == RopeState.Connected, "the vine to connect");
             VirtualGamepad.Up(Buttons.A);
             VirtualGamepad.Stick(0, 0);
         }

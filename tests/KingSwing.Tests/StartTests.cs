@@ -30,7 +30,8 @@ namespace LorreNor.KingSwing.Tests
             GameHarness.PassTitle();
 
             Assert.Equal(PlayerIndex.One, GameHarness.OnGame(() => InputManager.ControllingPlayer));
-            Assert.Equal("Main Menu", GameHarness.OnGame(() => GameHarness.TopScreenName));
+            // Whichever test passed the title first, the screen after it was the main menu.
+            Assert.Equal("Main Menu", GameHarness.OnGame(() => GameHarness.ScreenHistory[GameHarness.ScreenHistory.IndexOf("Title") + 1]));
             Assert.NotNull(GameHarness.OnGame(() => KingSwing.ScoreManager.mScores));
         }
     }
