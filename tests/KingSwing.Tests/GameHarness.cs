@@ -217,12 +217,21 @@ namespace LorreNor.KingSwing.Tests
                 Press(Buttons.DPadDown);
             Press(Buttons.A);
             // The list slides over to the day and night choice.
-            FieldInfo state = typeof(ModesMenuScreen).GetField("mState", BindingFlags.Instance | BindingFlags.NonPublic);
-            WaitFor(() => state.GetValue(AssetManager.Find<Screen>("Modes Menu")).ToString() == "SelectingTime", "the day and night choice");
+            WaitModesMenu("SelectingTime");
             if (night)
                 Press(Buttons.DPadRight);
             Press(Buttons.A);
             WaitActive(new[] { "Endless", "TimeAttack", "Ropes" }[mode]);
+        }
+
+        /// <summary>
+        /// Waits until the modes menu's private state has the given name: SelectingMode,
+        /// SelectingTime...
+        /// </summary>
+        public static void WaitModesMenu(string state)
+        {
+            FieldInfo field = typeof(ModesMenuScreen).GetField("mState", BindingFlags.Instance | BindingFlags.NonPublic);
+            WaitFor(() => field.GetValue(AssetManager.Find<Screen>("Modes Menu")).ToString() == state, "the modes menu's " + state);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace LorreNor.KingSwing.Tests
             TopScoreListContainer saved = SwapScores(ScoresWith(1, 123));
             try
             {
-                Screen modes = Choose(0, "Modes Menu");
+                Choose(0, "Modes Menu");
                 GameHarness.Press(Buttons.B);
                 GameHarness.WaitActive("Main Menu");
                 GameHarness.Press(Buttons.A);
@@ -75,12 +75,12 @@ namespace LorreNor.KingSwing.Tests
                 // The trial keeps the list on ENDLESS and the night shut.
                 GameHarness.Press(Buttons.DPadDown);
                 GameHarness.Press(Buttons.A);
-                WaitState(modes, "SelectingTime");
+                GameHarness.WaitModesMenu("SelectingTime");
                 GameHarness.Press(Buttons.DPadRight);
                 GameHarness.Press(Buttons.B);
-                WaitState(modes, "SelectingMode");
+                GameHarness.WaitModesMenu("SelectingMode");
                 GameHarness.Press(Buttons.A);
-                WaitState(modes, "SelectingTime");
+                GameHarness.WaitModesMenu("SelectingTime");
                 GameHarness.Press(Buttons.A);
 
                 GameHarness.WaitFor(() => GameHarness.TopScreenName == "Endless", "the endless run");
@@ -100,12 +100,12 @@ namespace LorreNor.KingSwing.Tests
         {
             using (GameHarness.FullGame())
             {
-                Screen modes = Choose(0, "Modes Menu");
+                Choose(0, "Modes Menu");
                 // Up from ENDLESS wraps to ROPES, then TIME ATTACK.
                 GameHarness.Press(Buttons.DPadUp);
                 GameHarness.Press(Buttons.DPadUp);
                 GameHarness.Press(Buttons.A);
-                WaitState(modes, "SelectingTime");
+                GameHarness.WaitModesMenu("SelectingTime");
                 GameHarness.Press(Buttons.DPadRight);
                 GameHarness.Press(Buttons.A);
 
@@ -301,11 +301,6 @@ namespace LorreNor.KingSwing.Tests
             GameHarness.Press(Buttons.A);
             GameHarness.WaitActive(screen);
             return GameHarness.OnGame(() => AssetManager.Find<Screen>(screen));
-        }
-
-        private static void WaitState(Screen modes, string state)
-        {
-            GameHarness.WaitFor(() => Field<object>(modes, "mState").ToString() == state, "the modes menu's " + state);
         }
 
         /// <summary>
