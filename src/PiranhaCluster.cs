@@ -73,12 +73,12 @@ namespace LorreNor.KingSwing
                 piranha2.ElapsedFrameTime = RNG.NextFloat(0, .15f);
 
                 Piranha piranha3 = mPiranhas.Next();
-                piranha3.Position = new Vector2(playerX + index * 20 + RNG.NextFloat(-10, 10), pileY - RNG.NextFloat(25, 20));
+                piranha3.Position = new Vector2(playerX + index * 20 + RNG.NextFloat(-10, 10), pileY - RNG.NextFloat(25, 50));
                 piranha3.Sprite = manager.PiranhaSprites[RNG.Next(4)];
                 piranha3.ElapsedFrameTime = RNG.NextFloat(0, .15f);
 
                 Piranha piranha4 = mPiranhas.Next();
-                piranha4.Position = new Vector2(playerX + index * 20 + RNG.NextFloat(-10, 10), pileY - RNG.NextFloat(-50, 75));
+                piranha4.Position = new Vector2(playerX + index * 20 + RNG.NextFloat(-10, 10), pileY - RNG.NextFloat(50, 75));
                 piranha4.Sprite = manager.PiranhaSprites[RNG.Next(4)];
                 piranha4.ElapsedFrameTime = RNG.NextFloat(0, .15f);
             }

@@ -98,11 +98,9 @@ namespace LorreNor.KingSwing
             {
                 double theta = mRightForearm.Rotation;
                 
-                // The offset comes from multiplying the cosine/sine pair by ForearmAnchor
-                // component by component, not by rotating it. At rotation 0 the result is the
-                // forearm position plus (ForearmAnchor.X, 0), and at 90 degrees it is the position
-                // plus (0, ForearmAnchor.Y).
-                return mRightForearm.Position + new Vector2((float)Math.Cos(theta), (float)Math.Sin(theta)) * ForearmAnchor;
+                // ForearmAnchor is rotated by the forearm's rotation, so the grapple leaves from
+                // the same point that the rope joint holds.
+                return mRightForearm.Position + Vector2.Transform(ForearmAnchor, Matrix.CreateRotationZ((float)theta));
             }
         }
         

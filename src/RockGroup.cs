@@ -50,18 +50,19 @@ namespace LorreNor.KingSwing
                 groupBounds.X = Math.Min(groupBounds.X, r.BoundingBox.X);
                 groupBounds.Y = Math.Min(groupBounds.Y, r.BoundingBox.Y);
                 right = Math.Max(right, r.BoundingBox.Right);
-                // firstRock is the topmost rock and lastRock the bottommost, by box Y.
+                // firstRock is the topmost rock by box Y, and lastRock the one whose box reaches
+                // lowest, by its bottom edge.
                 if(firstRock == null || (firstRock != null && r.BoundingBox.Y < firstRock.BoundingBox.Y)) {
                     firstRock = r;
                 }
-                if(lastRock == null || (lastRock != null && r.BoundingBox.Y > lastRock.BoundingBox.Y)) {
+                if(lastRock == null || (lastRock != null && r.BoundingBox.Y + r.BoundingBox.Height > lastRock.BoundingBox.Y + lastRock.BoundingBox.Height)) {
                     lastRock = r;
                 }
             }
 
             groupBounds.Width = right - groupBounds.Left;
-            // Height runs from the top rock's top edge to the bottom rock's bottom edge. Example:
-            // tops at 2 and 10, bottom rock 3 tall, height is 11.
+            // Height runs from the top rock's top edge to the lowest bottom edge. Example: tops at
+            // 2 and 10, the lower rock 3 tall, height is 11.
             groupBounds.Height = lastRock.BoundingBox.Y - firstRock.BoundingBox.Y + lastRock.BoundingBox.Height;
 
             this.BoundingBox = groupBounds;
