@@ -133,8 +133,9 @@ namespace LorreNor.KingSwing
                     break;
                 case RopeState.Retracting:
                     mElapsedRopeTime += deltaTime;
+                    // Like the shooting loop, it stops once a hook sets the state to Connected.
                     while (mElapsedRopeTime >= RetractDelta &&
-                        mRopeLength > 0f)
+                        mRopeLength > 0f && mState != RopeState.Connected)
                     {
                         mElapsedRopeTime -= RetractDelta;
                         float lastRopeLength = mRopeLength;
@@ -166,9 +167,9 @@ namespace LorreNor.KingSwing
                             }
                         }
                     }
-                    // Fully pulled back, so the rope goes idle and the next retract may hook
-                    // again.
-                    if (mRopeLength == 0f)
+                    // Fully pulled back without a hook, so the rope goes idle and the next
+                    // retract may hook again.
+                    if (mRopeLength == 0f && mState != RopeState.Connected)
                     {
                         mElapsedRopeTime = 0f;
                         mState = RopeState.None;
@@ -267,6 +268,7 @@ namespace LorreNor.KingSwing
             mRopeLength = 0f;
             mTargetBody = null;
             mConnectedFixture = null;
+            mRecentlyConnected = false;
         }
         #endregion
 
