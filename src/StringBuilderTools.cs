@@ -147,7 +147,9 @@ namespace LorreNor.KingSwing
                 StringBuilderTools.Append(numberToDisplay, padAmount, padChar, 10);
 				StringBuilderTools.Instance.Append('.');
 
-				double fractPart = System.Math.Abs(value - numberToDisplay);
+				// The fraction is taken in decimal, so a value such as 2.3, whose binary form lies
+				// just below it, still gives "2.30".
+				decimal fractPart = System.Math.Abs((decimal)value - numberToDisplay);
 
 				// Digits are truncated, not rounded: 1.239 with two places gives "1.23". The do
 				// loop always writes at least one fractional digit.
@@ -170,7 +172,8 @@ namespace LorreNor.KingSwing
 		
 		public static void Append(System.Single value)
 		{
-			StringBuilderTools.Append((double)value,
+			// Through decimal, the double keeps the float's own seven digits.
+			StringBuilderTools.Append((double)(decimal)value,
                                       StringBuilderTools.sFloatPrecision,
                                       0,
                                       StringBuilderTools.sPadCharacter);
@@ -197,9 +200,8 @@ namespace LorreNor.KingSwing
 
 			float f = (float)System.Math.Pow(10, decimals);
 
-			// Floors to the given decimals, then prints with the default two-place precision, so
-			// digits past two decimals are not shown.
-			StringBuilderTools.Append((float)System.Math.Floor(value*f)/f);
+			// Floors to the given decimals, then prints that many.
+			StringBuilderTools.Append((double)(decimal)((float)System.Math.Floor(value*f)/f), (uint)decimals, 0, StringBuilderTools.sPadCharacter);
 		}
 
 		public static void Clear()
