@@ -60,13 +60,14 @@ namespace LorreNor.KingSwing.Audio {
 
         /// <summary>
         /// Call once per frame. Disposed instances and finished non-looping ones go back to the
-        /// pool. Looping ones are kept even when stopped.
+        /// pool, a finished one disposed first. Looping ones are kept even when stopped.
         /// </summary>
         public static void Update() {
             for (int i = 0; i < sMasterList.Count; i++) {
                 SoundInstance instance = sMasterList[i];
 
                 if (instance.IsDisposed || (!instance.IsDisposed && instance.State == SoundState.Stopped && !instance.IsLooped)) {
+                    instance.Dispose();
                     sMasterList.Release(instance);
                     // Step back so the element that now sits at this index after the release is
                     // checked too.

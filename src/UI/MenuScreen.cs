@@ -79,7 +79,7 @@ namespace LorreNor.KingSwing.UI {
         }
 
         protected internal virtual void OnSelectEntry(int entryIndex) {
-            mMenuEntries[SelectedIndex].InvokeSelected();
+            mMenuEntries[entryIndex].InvokeSelected();
         }
 
         protected virtual void OnCancel() {

@@ -58,9 +58,12 @@ namespace LorreNor.KingSwing.UI {
                 if (screen.ScreenState == ScreenState.TransitionOn
                 ||  screen.ScreenState == ScreenState.Active) {
                     // Only a fully active screen gets input. A screen that is still fading in, or
-                    // one shown while the Guide overlay is visible, gets none.
+                    // one shown while the Guide overlay is visible, gets none. Either way the
+                    // screens below it get none.
                     if (otherScreenHasFocus == false && screen.ScreenState == ScreenState.Active && !Guide.IsVisible)
                         screen.HandleInput(gameTime);
+
+                    otherScreenHasFocus = true;
                 }
 
                 // Any non-popup screen covers everything beneath it, so lower screens fade off.
