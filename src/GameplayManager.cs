@@ -460,11 +460,11 @@ namespace LorreNor.KingSwing
 				}
 				CheckPurchase();
 				break;
-			// The share entry is reachable only when communication is not blocked; otherwise the
-			// last index is 2 and the menu wraps over three items.
+			// The share entry is reachable unless a signed-in gamer's communication is blocked;
+			// then the last index is 2 and the menu wraps over three items.
 			case State.Gameover:
 				SignedInGamer gamer = Gamer.SignedInGamers[InputManager.ControllingPlayer];
-                int gamerServices = gamer != null && gamer.Privileges.AllowCommunication != GamerPrivilegeSetting.Blocked ? 3 : 2;
+                int gamerServices = gamer == null || gamer.Privileges.AllowCommunication != GamerPrivilegeSetting.Blocked ? 3 : 2;
 				HighscoreTable highScores = HighscoreTable.Endless;
 				switch(Mode) 
 				{
@@ -824,7 +824,7 @@ namespace LorreNor.KingSwing
 				string labelText = "GAMEPAD";
 				Vector2 labelSize = UIManager.VeryLargeFont.MeasureText(labelText);
 				Vector2 labelPosition = (KingSwing.ViewportDisplaySize - labelSize) / 2 + new Vector2(0, -UIManager.VeryLargeFont.LineSpacing / 2);
-				graphics.DrawOutlinedText(font, labelText, Color.Gray, Color.White, labelPosition);
+				graphics.DrawOutlinedText(UIManager.VeryLargeFont, labelText, Color.Gray, Color.White, labelPosition);
 				labelText = "DISCONNECTED";
 				labelSize = font.MeasureText(labelText);
 				labelPosition = (KingSwing.ViewportDisplaySize - labelSize) / 2 + new Vector2(0, UIManager.VeryLargeFont.LineSpacing / 2);
@@ -859,12 +859,12 @@ namespace LorreNor.KingSwing
 		//--------------------------------------------------
 		public static void Stop() 
 		{
-			if(sYellInstance != null && sYellInstance.State == SoundState.Playing) 
+			if(sYellInstance != null && sYellInstance.State != SoundState.Stopped) 
 			{
 				sYellInstance.Stop();
 				sYellInstance = null;
 			}
-			if(sBirdCallInstance != null && sBirdCallInstance.State == SoundState.Playing) 
+			if(sBirdCallInstance != null && sBirdCallInstance.State != SoundState.Stopped) 
 			{
 				sBirdCallInstance.Stop();
 				sBirdCallInstance = null;
@@ -899,12 +899,12 @@ namespace LorreNor.KingSwing
 			sSelectedIndex = 0;
 			sTimeRemaining = 60f;
 			sRopesRemaining = 10;
-			if(sYellInstance != null && sYellInstance.State == SoundState.Playing) 
+			if(sYellInstance != null && sYellInstance.State != SoundState.Stopped) 
 			{
 				sYellInstance.Stop();
 				sYellInstance = null;
 			}
-			if(sBirdCallInstance != null && sBirdCallInstance.State == SoundState.Playing) 
+			if(sBirdCallInstance != null && sBirdCallInstance.State != SoundState.Stopped) 
 			{
 				sBirdCallInstance.Stop();
 				sBirdCallInstance = null;

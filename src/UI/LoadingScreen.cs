@@ -81,7 +81,7 @@ namespace LorreNor.KingSwing.UI
                 mLoadingBarTex,
                 Color.White,
                 new Vector2(mOuterLoadingRect.X + 2, mOuterLoadingRect.Y + 2),
-                new Rectangle(0, 0, (int)(mOuterLoadingRect.Width * (mRockGenerationProgress + mWorldProcessingProgress))-4, mOuterLoadingRect.Height-4)
+                new Rectangle(0, 0, System.Math.Max((int)(mOuterLoadingRect.Width * (mRockGenerationProgress + mWorldProcessingProgress))-4, 0), mOuterLoadingRect.Height-4)
                 );
         }
     }

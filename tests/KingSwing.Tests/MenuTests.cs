@@ -36,6 +36,10 @@ namespace LorreNor.KingSwing.Tests
             }, GameHarness.OnGame(() => Field<List<MenuEntry>>(menu, "mMenuEntries").Select(e => e.Text + ": " + e.Description).ToArray()));
             GameHarness.Press(Buttons.DPadUp);
             Assert.Equal(5, GameHarness.OnGame(() => menu.SelectedIndex));
+            // The move's sound, once it has played, leaves the pool with its instance disposed.
+            SoundEffectInstance navigate = GameHarness.OnGame(() => Source(Sounds().Last(s => s.Type == SoundType.Effect)));
+            GameHarness.WaitFor(() => Sounds().All(s => Source(s) != navigate), "the move's sound to end");
+            Assert.True(navigate.IsDisposed);
             GameHarness.Press(Buttons.DPadDown);
             GameHarness.Press(Buttons.DPadDown);
             Assert.Equal(1, GameHarness.OnGame(() => menu.SelectedIndex));
@@ -331,6 +335,11 @@ namespace LorreNor.KingSwing.Tests
         {
             Pool<SoundInstance> sounds = (Pool<SoundInstance>)typeof(SoundManager).GetField("sMasterList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             return Enumerable.Range(0, sounds.Count).Select(i => sounds[i]).ToList();
+        }
+
+        private static SoundEffectInstance Source(SoundInstance sound)
+        {
+            return (SoundEffectInstance)typeof(SoundInstance).GetField("SourceInstance", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sound);
         }
 
         /// <summary>

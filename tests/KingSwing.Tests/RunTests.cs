@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -35,14 +36,17 @@ namespace LorreNor.KingSwing.Tests
             Assert.Equal(rock, Game(() => GameplayManager.Rope.ConnectedPosition));
             float maxLength = Game(() => RopeJoint().MaxLength);
             Assert.InRange(maxLength, Rope.MinRopeLength, Rope.MaxRopeLength);
-            // The gorilla swings down and forward on the vine, which never stretches.
-            float stretch = 0;
+            // The gorilla swings down and forward on the vine, which never stretches and leaves
+            // from the grapple origin.
+            float stretch = 0, offHand = 0;
             GameHarness.WaitFor(() =>
             {
                 stretch = System.Math.Max(stretch, Vector2.Distance(RopeJoint().WorldAnchorA, RopeJoint().WorldAnchorB) - maxLength);
+                offHand = System.Math.Max(offHand, Vector2.Distance(RopeJoint().WorldAnchorA, GameplayManager.Player.GrappleOrigin));
                 return GameplayManager.Player.Body.LinearVelocity.X > 4;
             }, "the swing");
             Assert.True(stretch < 0.05f, "stretched by " + stretch);
+            Assert.True(offHand < 0.001f, "the vine leaves " + offHand + " from the grapple origin");
 
             // A again releases: the launch impulse speeds the gorilla up and it flies on.
             float before = Game(() => GameplayManager.Player.Body.LinearVelocity.Length());
@@ -61,6 +65,33 @@ namespace LorreNor.KingSwing.Tests
             float released = Read<float>("sDistanceTraveled");
             GameHarness.WaitFor(() => GameplayManager.Rope.State == RopeState.None, "the vine pulled back");
             GameHarness.WaitFor(() => GameHarness.Gameplay<float>("sDistanceTraveled") > released, "the distance to grow");
+        }
+
+        [Fact]
+        public void VinePullingBackHooksTheRockItMeetsAndKeepsTheLengthItHookedAt()
+        {
+            GameHarness.StartRun(0, false);
+            // Up and back, where no rock stands: the vine misses and pulls back. The gorilla is
+            // then moved beyond a rock, which the vine meets on its next step.
+            VirtualGamepad.Stick(-0.7071f, 0.7071f);
+            GameHarness.Frames(2);
+            VirtualGamepad.Down(Buttons.A);
+            Vector2 rock = Vector2.Zero;
+            GameHarness.WaitFor(() =>
+            {
+                if (GameplayManager.Rope.State != RopeState.Retracting)
+                    return false;
+                rock = PutRockOnTheNextPullBackStep();
+                return true;
+            }, "the vine to pull back");
+            VirtualGamepad.Up(Buttons.A);
+            VirtualGamepad.Stick(0, 0);
+            GameHarness.WaitFor(() => GameplayManager.Rope.State != RopeState.Retracting, "the vine to hook");
+
+            Assert.Equal(RopeState.Connected, Game(() => GameplayManager.Rope.State));
+            Assert.Equal(rock, Game(() => GameplayManager.Rope.ConnectedPosition));
+            // Once hooked, the vine pulls back no further.
+            Assert.Equal(Game(() => RopeJoint().MaxLength), Game(() => RopeField<float>("mRopeLength")));
         }
 
         [Fact]
@@ -91,11 +122,23 @@ namespace LorreNor.KingSwing.Tests
                 GameplayManager.Player.Reset(new Vector2(100, 37));
             });
             // The piranhas come when the gorilla reaches the strip above the water, and go again
-            // within a second, so they are looked for on every frame of the fall.
+            // within a second, so they are looked for on every frame of the fall. Each is placed
+            // 25 to 75 display units above the pile's base at 2160, and the cluster moves them
+            // together.
             bool piranhas = false;
+            float highest = float.MaxValue, lowest = float.MinValue;
             GameHarness.WaitFor(() =>
             {
-                piranhas |= Count(GameplayManager.PiranhaManager, "mClusters") > 0;
+                foreach (PiranhaCluster cluster in Pooled<PiranhaCluster>(GameplayManager.PiranhaManager, "mClusters"))
+                {
+                    piranhas = true;
+                    foreach (Piranha piranha in Pooled<Piranha>(cluster, "mPiranhas"))
+                    {
+                        float placed = piranha.Position.Y - Units.ToDisplayUnits(cluster.ClusterMovement);
+                        highest = System.Math.Min(highest, placed);
+                        lowest = System.Math.Max(lowest, placed);
+                    }
+                }
                 return GameplayManager.Player.IsDead;
             }, "the fall into the lake");
             GameHarness.Frames(5);
@@ -104,6 +147,8 @@ namespace LorreNor.KingSwing.Tests
             Assert.Equal(4, Read<int>("sLives"));
             Assert.NotNull(Read<object>("sSplashInstance"));
             Assert.True(piranhas);
+            Assert.InRange(highest, 2160 - 75 - 0.5f, lowest);
+            Assert.InRange(lowest, highest, 2160 - 25 + 0.5f);
             Assert.True(Game(() => Count(GameplayManager.BloodManager, "mDroplets")) > 0);
 
             GameHarness.OnGame(() => GameHarness.SetGameplay("sElapsedDeathTime", 2.9f));
@@ -170,6 +215,14 @@ namespace LorreNor.KingSwing.Tests
                 float first = Game(() => GameplayManager.TimeRemaining);
                 Assert.InRange(first, 50, 60);
                 GameHarness.WaitFor(() => GameplayManager.TimeRemaining <= first - 0.05f, "the timer");
+                // The HUD shows the time floored to hundredths: 2.3 s as 2.30.
+                Assert.Equal("2.30", Game(() =>
+                {
+                    StringBuilderTools.Append(2.3f, 2);
+                    string shown = StringBuilderTools.Instance.ToString();
+                    StringBuilderTools.Clear();
+                    return shown;
+                }));
 
                 GameHarness.OnGame(() => GameHarness.SetGameplay("sTimeRemaining", 0.05f));
                 GameHarness.WaitFor(() => GameplayManager.Player.IsDead, "the time-out death");
@@ -305,7 +358,7 @@ namespace LorreNor.KingSwing.Tests
         }
 
         [Fact]
-        public void LivesGoneEndInGameOverWhichSavesTheScoreAndOffersNoShareToNobody()
+        public void LivesGoneEndInGameOverWhichSavesTheScoreAndOffersShareToNobodyToo()
         {
             GameHarness.StartRun(0, false);
             GameHarness.OnGame(() =>
@@ -320,11 +373,15 @@ namespace LorreNor.KingSwing.Tests
             Assert.InRange(distance, 237, 240);
             Assert.True(Game(() => GameplayManager.PersonalBest) >= distance);
 
-            // With nobody signed in there is no share entry: up from retry wraps to modes menu,
-            // and up again is high scores.
+            // With nobody signed in, up from retry wraps to share, which asks the Guide stand-in
+            // to sign in; nobody does, so game over stays. Up twice more is high scores.
             GameHarness.Press(Buttons.DPadUp);
-            Assert.Equal(2, Read<int>("sSelectedIndex"));
+            Assert.Equal(3, Read<int>("sSelectedIndex"));
+            GameHarness.Press(Buttons.A);
+            Assert.Equal("Gameover", State());
             GameHarness.Press(Buttons.DPadUp);
+            GameHarness.Press(Buttons.DPadUp);
+            Assert.Equal(1, Read<int>("sSelectedIndex"));
             System.DateTime chosen = System.DateTime.UtcNow.AddSeconds(-1);
             GameHarness.Press(Buttons.A);
             GameHarness.WaitActive("HighScore");
@@ -357,6 +414,18 @@ namespace LorreNor.KingSwing.Tests
             return (RopeJoint)typeof(Rope).GetField("mRopeJoint", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayManager.Rope);
         }
 
+        private static T RopeField<T>(string field)
+        {
+            return (T)typeof(Rope).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayManager.Rope);
+        }
+
+        private static IEnumerable<T> Pooled<T>(object owner, string pool) where T : IPoolable, new()
+        {
+            Pool<T> items = (Pool<T>)owner.GetType().GetField(pool, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+            for (int i = 0; i < items.Count; i++)
+                yield return items[i];
+        }
+
         private static int Count(object manager, string pool)
         {
             object items = manager.GetType().GetField(pool, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
@@ -381,6 +450,37 @@ namespace LorreNor.KingSwing.Tests
         }
 
         /// <summary>
+        /// The rocks of the visible course.
+        /// </summary>
+        private static IEnumerable<Rock> VisibleRocks()
+        {
+            IList chunks = (IList)typeof(RockManager).GetField("mVisibleChunks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayManager.RockManager);
+            foreach (Chunk chunk in chunks)
+                for (int i = 0; i < chunk.Count; i++)
+                    foreach (Rock rock in chunk[i].Rocks)
+                        yield return rock;
+        }
+
+        /// <summary>
+        /// The first rock the segment enters and where, or null.
+        /// </summary>
+        private static Body FirstRock(Vector2 from, Vector2 to, out Vector2 point)
+        {
+            Body first = null;
+            Vector2 entered = Vector2.Zero;
+            GameplayManager.World.RayCast((fixture, hit, normal, fraction) =>
+            {
+                if (fixture.CollisionCategories != Categories.Rock)
+                    return -1;
+                first = fixture.Body;
+                entered = hit;
+                return 0;
+            }, from, to);
+            point = entered;
+            return first;
+        }
+
+        /// <summary>
         /// Moves the gorilla 5 m down and 5 m back from a rock of the visible course that nothing
         /// hides from there, so that the stick held up and forward aims at it; returns the rock's
         /// position.
@@ -389,35 +489,45 @@ namespace LorreNor.KingSwing.Tests
         {
             return Game(() =>
             {
-                IList chunks = (IList)typeof(RockManager).GetField("mVisibleChunks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayManager.RockManager);
-                foreach (Chunk chunk in chunks)
+                foreach (Rock rock in VisibleRocks())
                 {
-                    for (int i = 0; i < chunk.Count; i++)
+                    Vector2 origin = rock.Position + new Vector2(-5, 5);
+                    if (rock.Position.Y < 15 || rock.Position.Y > 32 || GameplayManager.World.TestPoint(origin) != null)
+                        continue;
+                    Vector2 point;
+                    Body first = FirstRock(origin, rock.Position, out point);
+                    if (first != null && first.Position == rock.Position)
                     {
-                        foreach (Rock rock in chunk[i].Rocks)
-                        {
-                            Vector2 origin = rock.Position + new Vector2(-5, 5);
-                            if (rock.Position.Y < 15 || rock.Position.Y > 32 || GameplayManager.World.TestPoint(origin) != null)
-                                continue;
-                            Body first = null;
-                            GameplayManager.World.RayCast((fixture, point, normal, fraction) =>
-                            {
-                                if (fixture.CollisionCategories != Categories.Rock)
-                                    return -1;
-                                first = fixture.Body;
-                                return 0;
-                            }, origin, rock.Position);
-                            if (first != null && first.Position == rock.Position)
-                            {
-                                PutGrappleOrigin(origin);
-                                return rock.Position;
-                            }
-                        }
+                        PutGrappleOrigin(origin);
+                        return rock.Position;
                     }
                 }
                 Assert.Fail("no rock to aim at in view");
                 return Vector2.Zero;
             });
+        }
+
+        /// <summary>
+        /// Inside the game loop, with the vine pulling back: moves the gorilla onto the line from
+        /// the vine's aim point through a rock, beyond the rock, so that the vine's next step
+        /// crosses the side of the rock that faces the aim point; returns the rock's position.
+        /// </summary>
+        private static Vector2 PutRockOnTheNextPullBackStep()
+        {
+            Vector2 aim = RopeField<Vector2>("mDestination");
+            float length = RopeField<float>("mRopeLength");
+            foreach (Rock rock in VisibleRocks())
+            {
+                Vector2 side;
+                Body first = FirstRock(aim, rock.Position, out side);
+                Vector2 origin = side + Vector2.Normalize(side - aim) * (length - Rope.SectionLength / 2);
+                if (first == null || first.Position != rock.Position || origin.Y > 30 || GameplayManager.World.TestPoint(origin) != null)
+                    continue;
+                PutGrappleOrigin(origin);
+                return rock.Position;
+            }
+            Assert.Fail("no rock to put in the vine's way");
+            return Vector2.Zero;
         }
 
         /// <summary>
