@@ -386,7 +386,8 @@ namespace LorreNor.KingSwing.Tests
             GameHarness.Press(Buttons.A);
             GameHarness.WaitActive("HighScore");
             TopScoreEntry[] scores = Game(() => KingSwing.ScoreManager.GetScores(HighscoreTable.Endless, HighscoreTableFilter.Local, 100, 0).Entries);
-            Assert.Contains(scores, entry => entry != null && entry.Score == (int)distance);
+            // Share and high scores both saved the run; the table holds it once.
+            Assert.Single(scores, entry => entry != null && entry.Score == (int)distance);
             Assert.True(File.GetLastWriteTimeUtc(Path.Combine(GameHarness.ConfigFolder, "King Swing", "Highscores.txt")) >= chosen);
         }
 
