@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -149,7 +150,7 @@ namespace LorreNor.KingSwing.Tests
             Assert.True(piranhas);
             Assert.InRange(highest, 2160 - 75 - 0.5f, lowest);
             Assert.InRange(lowest, highest, 2160 - 25 + 0.5f);
-            Assert.True(Game(() => Count(GameplayManager.BloodManager, "mDroplets")) > 0);
+            Assert.True(Game(() => Pooled<BloodDroplet>(GameplayManager.BloodManager, "mDroplets").Any()));
 
             GameHarness.OnGame(() => GameHarness.SetGameplay("sElapsedDeathTime", 2.9f));
             Vector2 position = Vector2.Zero;
@@ -412,7 +413,7 @@ namespace LorreNor.KingSwing.Tests
 
         private static RopeJoint RopeJoint()
         {
-            return (RopeJoint)typeof(Rope).GetField("mRopeJoint", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayManager.Rope);
+            return RopeField<RopeJoint>("mRopeJoint");
         }
 
         private static T RopeField<T>(string field)
@@ -425,12 +426,6 @@ namespace LorreNor.KingSwing.Tests
             Pool<T> items = (Pool<T>)owner.GetType().GetField(pool, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
             for (int i = 0; i < items.Count; i++)
                 yield return items[i];
-        }
-
-        private static int Count(object manager, string pool)
-        {
-            object items = manager.GetType().GetField(pool, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
-            return (int)items.GetType().GetProperty("Count").GetValue(items);
         }
 
         private static Color Pixel(RenderTarget2D target, Point point)
