@@ -85,47 +85,47 @@ namespace LorreNor.KingSwing.Input
         public bool IsButtonDown(Buttons buttons)
         {
 
-            bool IsDirectionalPressed = true;
+            bool isDirectionalPressed = true;
 
             if (((int)buttons & (int)Buttons.LeftThumbstickUp) == (int)Buttons.LeftThumbstickUp)
             {
                 buttons &= ~Buttons.LeftThumbstickUp;
-                IsDirectionalPressed = AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y > 0f;
+                isDirectionalPressed = AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y > 0f;
             }
             else if (((int)buttons & (int)Buttons.LeftThumbstickDown) == (int)Buttons.LeftThumbstickDown)
             {
                 buttons &= ~(Buttons.LeftThumbstickDown);
-                IsDirectionalPressed = AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y < 0f;
+                isDirectionalPressed = AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y < 0f;
             }
             else if (((int)buttons & (int)Buttons.LeftThumbstickLeft) == (int)Buttons.LeftThumbstickLeft)
             {
                 buttons &= ~Buttons.LeftThumbstickLeft;
-                IsDirectionalPressed = AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X < 0f;
+                isDirectionalPressed = AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X < 0f;
             }
             else if (((int)buttons & (int)Buttons.LeftThumbstickRight) == (int)Buttons.LeftThumbstickRight)
             {
                 buttons &= ~Buttons.LeftThumbstickRight;
-                IsDirectionalPressed = AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X > 0f;
+                isDirectionalPressed = AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X > 0f;
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickUp) == (int)Buttons.RightThumbstickUp)
             {
                 buttons &= ~Buttons.RightThumbstickUp;
-                IsDirectionalPressed = AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y > 0f;
+                isDirectionalPressed = AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y > 0f;
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickDown) == (int)Buttons.RightThumbstickDown)
             {
                 buttons &= ~Buttons.RightThumbstickDown;
-                IsDirectionalPressed = AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y < 0f;
+                isDirectionalPressed = AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y < 0f;
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickLeft) == (int)Buttons.RightThumbstickLeft)
             {
                 buttons &= ~Buttons.RightThumbstickLeft;
-                IsDirectionalPressed = AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X < 0f;
+                isDirectionalPressed = AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X < 0f;
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickRight) == (int)Buttons.RightThumbstickRight)
             {
                 buttons &= ~Buttons.RightThumbstickRight;
-                IsDirectionalPressed = AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X > 0f;
+                isDirectionalPressed = AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X > 0f;
             }
             else
             {
@@ -135,8 +135,8 @@ namespace LorreNor.KingSwing.Input
 
             // Any remaining flags must also be down. With none left, the direction alone decides.
             if (buttons != 0)
-            return (IsDirectionalPressed && IsButtonDown(buttons));
-            else return IsDirectionalPressed;
+            return (isDirectionalPressed && IsButtonDown(buttons));
+            else return isDirectionalPressed;
         }
 
         /// <summary>
@@ -146,47 +146,47 @@ namespace LorreNor.KingSwing.Input
         public bool IsButtonUp(Buttons buttons)
         {
 
-            bool IsDirectionalNotPressed = true;
+            bool isDirectionalNotPressed = true;
 
             if (((int)buttons & (int)Buttons.LeftThumbstickUp) == (int)Buttons.LeftThumbstickUp)
             {
                 buttons &= ~Buttons.LeftThumbstickUp;
-                IsDirectionalNotPressed = !(AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y > 0f);
+                isDirectionalNotPressed = !(AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y > 0f);
             }
             else if (((int)buttons & (int)Buttons.LeftThumbstickDown) == (int)Buttons.LeftThumbstickDown)
             {
                 buttons &= ~(Buttons.LeftThumbstickDown);
-                IsDirectionalNotPressed = !(AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y < 0f);
+                isDirectionalNotPressed = !(AbsoluteLeftStickPosition.Y > AbsoluteLeftStickPosition.X && LeftStickPosition.Y < 0f);
             }
             else if (((int)buttons & (int)Buttons.LeftThumbstickLeft) == (int)Buttons.LeftThumbstickLeft)
             {
                 buttons &= ~Buttons.LeftThumbstickLeft;
-                IsDirectionalNotPressed = !(AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X < 0f);
+                isDirectionalNotPressed = !(AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X < 0f);
             }
             else if (((int)buttons & (int)Buttons.LeftThumbstickRight) == (int)Buttons.LeftThumbstickRight)
             {
                 buttons &= ~Buttons.LeftThumbstickRight;
-                IsDirectionalNotPressed = !(AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X > 0f);
+                isDirectionalNotPressed = !(AbsoluteLeftStickPosition.X > AbsoluteLeftStickPosition.Y && LeftStickPosition.X > 0f);
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickUp) == (int)Buttons.RightThumbstickUp)
             {
                 buttons &= ~Buttons.RightThumbstickUp;
-                IsDirectionalNotPressed = !(AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y > 0f);
+                isDirectionalNotPressed = !(AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y > 0f);
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickDown) == (int)Buttons.RightThumbstickDown)
             {
                 buttons &= ~Buttons.RightThumbstickDown;
-                IsDirectionalNotPressed = !(AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y < 0f);
+                isDirectionalNotPressed = !(AbsoluteRightStickPosition.Y > AbsoluteRightStickPosition.X && RightStickPosition.Y < 0f);
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickLeft) == (int)Buttons.RightThumbstickLeft)
             {
                 buttons &= ~Buttons.RightThumbstickLeft;
-                IsDirectionalNotPressed = !(AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X < 0f);
+                isDirectionalNotPressed = !(AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X < 0f);
             }
             else if (((int)buttons & (int)Buttons.RightThumbstickRight) == (int)Buttons.RightThumbstickRight)
             {
                 buttons &= ~Buttons.RightThumbstickRight;
-                IsDirectionalNotPressed = !(AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X > 0f);
+                isDirectionalNotPressed = !(AbsoluteRightStickPosition.X > AbsoluteRightStickPosition.Y && RightStickPosition.X > 0f);
             }
             else
             {
@@ -194,8 +194,8 @@ namespace LorreNor.KingSwing.Input
             }
 
             if (buttons != 0)
-                return (IsDirectionalNotPressed && IsButtonUp(buttons));
-            else return IsDirectionalNotPressed;
+                return (isDirectionalNotPressed && IsButtonUp(buttons));
+            else return isDirectionalNotPressed;
         }
         /// <summary>
         /// Raw reading used for triggers, connection and plain buttons. The stick properties hold

@@ -28,8 +28,6 @@ namespace LorreNor.KingSwing.Input
             mInputMaps = new Dictionary<string, InputMap>();
 
             mControllingPlayer = PlayerIndex.One;
-
-            mControllingPlayer = PlayerIndex.One;
             mGamepadAdapters = new Dictionary<PlayerIndex, GamepadAdapter>();
             // Static field initializers run before this constructor body, so PlayerIndexEnumCache
             // is already filled here. Every PlayerIndex gets an adapter, so a lookup by a defined
