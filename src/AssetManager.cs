@@ -225,8 +225,8 @@ namespace LorreNor.KingSwing
             }
             else
             {
-                foreach (var asset2 in assets)
-                    if (asset2.Name == asset.Name)
+                foreach (var existing in assets)
+                    if (existing.Name == asset.Name)
                         break;
             }
             assets.Add(asset);
@@ -249,8 +249,8 @@ namespace LorreNor.KingSwing
             {
                 return;
             }
-            foreach (var asset2 in assets)
-                if (asset2.Name == asset.Name)
+            foreach (var existing in assets)
+                if (existing.Name == asset.Name)
                     break;
             // Removes by reference through List.Remove, not by name, and only the first
             // occurrence; a missing kind or asset is ignored.

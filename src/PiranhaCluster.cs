@@ -56,7 +56,7 @@ namespace LorreNor.KingSwing
 
             // Base display height for the pile; each piranha is placed above it by a random
             // amount.
-            float pileY = 2160;
+            float pileY = KingSwing.DisplayScreensHigh;
             // Each of the four passes takes four piranhas, two left and two right of the player,
             // every 20 display units out: 16 in all, the pool's capacity.
             for (int index = 1; index <= 4; index++)

@@ -167,8 +167,8 @@ namespace LorreNor.KingSwing
 			mVisibleChunks = new List<Chunk>(7);
 
 
-			Texture lTexture = Texture.Load("Environment/Rock/Mask/Rock4x5");
-			Texture lAltTexture = Texture.Load("Environment/Rock/Mask/Rock4x4");
+			Texture lLargeTexture = Texture.Load("Environment/Rock/Mask/Rock4x5");
+			Texture lLargeAltTexture = Texture.Load("Environment/Rock/Mask/Rock4x4");
 			Texture lMediumTexture = Texture.Load("Environment/Rock/Mask/Rock4x3");
 			Texture lMediumAltTexture = Texture.Load("Environment/Rock/Mask/Rock3x4");
 			Texture lSmallTexture = Texture.Load("Environment/Rock/Mask/Rock3x3");
@@ -178,29 +178,29 @@ namespace LorreNor.KingSwing
 			Texture lBreatherTexture = Texture.Load("Environment/Rock/Mask/Rock8x2");
 
 			// The origin is half the mask size, so sprites are drawn centred on a rock's position.
-			LargeDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock4x5"), lTexture.Size, lTexture.Size / 2);
-			LargeAltDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock4x4"), lAltTexture.Size, lAltTexture.Size / 2);
-			MediumDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock4x3"), lMediumTexture.Size, lMediumTexture.Size / 2);
-			MediumAltDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock3x4"), lMediumAltTexture.Size, lMediumAltTexture.Size / 2);
-			SmallDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock3x3"), lSmallTexture.Size, lSmallTexture.Size / 2);
-			SmallAltDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock2x3"), lSmallAltTexture.Size, lSmallAltTexture.Size / 2);
-			TinyDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock2x2"), lTinyTexture.Size, lTinyTexture.Size / 2);
-			TinyAltDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock1x2"), lTinyAltTexture.Size, lTinyAltTexture.Size / 2);
-			BreatherDaySprite = new Sprite((string)null, Texture.Load("Environment/Rock/Day/Rock8x2"), lBreatherTexture.Size, lBreatherTexture.Size / 2);
+			LargeDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock4x5"), lLargeTexture.Size, lLargeTexture.Size / 2);
+			LargeAltDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock4x4"), lLargeAltTexture.Size, lLargeAltTexture.Size / 2);
+			MediumDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock4x3"), lMediumTexture.Size, lMediumTexture.Size / 2);
+			MediumAltDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock3x4"), lMediumAltTexture.Size, lMediumAltTexture.Size / 2);
+			SmallDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock3x3"), lSmallTexture.Size, lSmallTexture.Size / 2);
+			SmallAltDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock2x3"), lSmallAltTexture.Size, lSmallAltTexture.Size / 2);
+			TinyDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock2x2"), lTinyTexture.Size, lTinyTexture.Size / 2);
+			TinyAltDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock1x2"), lTinyAltTexture.Size, lTinyAltTexture.Size / 2);
+			BreatherDaySprite = new Sprite(null, Texture.Load("Environment/Rock/Day/Rock8x2"), lBreatherTexture.Size, lBreatherTexture.Size / 2);
 
-			LargeNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock4x5"), lTexture.Size, lTexture.Size / 2);
-			LargeAltNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock4x4"), lAltTexture.Size, lAltTexture.Size / 2);
-			MediumNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock4x3"), lMediumTexture.Size, lMediumTexture.Size / 2);
-			MediumAltNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock3x4"), lMediumAltTexture.Size, lMediumAltTexture.Size / 2);
-			SmallNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock3x3"), lSmallTexture.Size, lSmallTexture.Size / 2);
-			SmallAltNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock2x3"), lSmallAltTexture.Size, lSmallAltTexture.Size / 2);
-			TinyNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock2x2"), lTinyTexture.Size, lTinyTexture.Size / 2);
-			TinyAltNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock1x2"), lTinyAltTexture.Size, lTinyAltTexture.Size / 2);
-			BreatherNightSprite = new Sprite((string)null, Texture.Load("Environment/Rock/Night/Rock8x2"), lBreatherTexture.Size, lBreatherTexture.Size / 2);
+			LargeNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock4x5"), lLargeTexture.Size, lLargeTexture.Size / 2);
+			LargeAltNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock4x4"), lLargeAltTexture.Size, lLargeAltTexture.Size / 2);
+			MediumNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock4x3"), lMediumTexture.Size, lMediumTexture.Size / 2);
+			MediumAltNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock3x4"), lMediumAltTexture.Size, lMediumAltTexture.Size / 2);
+			SmallNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock3x3"), lSmallTexture.Size, lSmallTexture.Size / 2);
+			SmallAltNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock2x3"), lSmallAltTexture.Size, lSmallAltTexture.Size / 2);
+			TinyNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock2x2"), lTinyTexture.Size, lTinyTexture.Size / 2);
+			TinyAltNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock1x2"), lTinyAltTexture.Size, lTinyAltTexture.Size / 2);
+			BreatherNightSprite = new Sprite(null, Texture.Load("Environment/Rock/Night/Rock8x2"), lBreatherTexture.Size, lBreatherTexture.Size / 2);
 
 			// Extract collision data
-			uint[] rawData = new uint[lTexture.Length];
-			uint[] rawAltData = new uint[lAltTexture.Length];
+			uint[] rawLargeData = new uint[lLargeTexture.Length];
+			uint[] rawLargeAltData = new uint[lLargeAltTexture.Length];
 			uint[] rawMediumData = new uint[lMediumTexture.Length];
 			uint[] rawMediumAltData = new uint[lMediumAltTexture.Length];
 			uint[] rawSmallData = new uint[lSmallTexture.Length];
@@ -209,8 +209,8 @@ namespace LorreNor.KingSwing
 			uint[] rawTinyAltData = new uint[lTinyAltTexture.Length];
 			uint[] rawBreatherData = new uint[lBreatherTexture.Length];
 
-			lTexture.GetData(rawData);
-			lAltTexture.GetData(rawAltData);
+			lLargeTexture.GetData(rawLargeData);
+			lLargeAltTexture.GetData(rawLargeAltData);
 			lMediumTexture.GetData(rawMediumData);
 			lMediumAltTexture.GetData(rawMediumAltData);
 			lSmallTexture.GetData(rawSmallData);
@@ -219,52 +219,52 @@ namespace LorreNor.KingSwing
 			lTinyAltTexture.GetData(rawTinyAltData);
 			lBreatherTexture.GetData(rawBreatherData);
 
-			Vertices lVertices = PolygonTools.CreatePolygon(rawData, lTexture.Width, false);
-			Vertices lAltVertices = PolygonTools.CreatePolygon(rawAltData, lAltTexture.Width, false);
-			Vertices mVertices = PolygonTools.CreatePolygon(rawMediumData, lMediumTexture.Width, false);
-			Vertices mAltVertices = PolygonTools.CreatePolygon(rawMediumAltData, lMediumAltTexture.Width, false);
-			Vertices sVertices = PolygonTools.CreatePolygon(rawSmallData, lSmallTexture.Width, false);
-			Vertices sAltVertices = PolygonTools.CreatePolygon(rawSmallAltData, lSmallAltTexture.Width, false);
-			Vertices tVertices = PolygonTools.CreatePolygon(rawTinyData, lTinyTexture.Width, false);
-			Vertices tAltVertices = PolygonTools.CreatePolygon(rawTinyAltData, lTinyAltTexture.Width, false);
-			Vertices bVertices = PolygonTools.CreatePolygon(rawBreatherData, lBreatherTexture.Width, false);
+			Vertices lLargeVertices = PolygonTools.CreatePolygon(rawLargeData, lLargeTexture.Width, false);
+			Vertices lLargeAltVertices = PolygonTools.CreatePolygon(rawLargeAltData, lLargeAltTexture.Width, false);
+			Vertices lMediumVertices = PolygonTools.CreatePolygon(rawMediumData, lMediumTexture.Width, false);
+			Vertices lMediumAltVertices = PolygonTools.CreatePolygon(rawMediumAltData, lMediumAltTexture.Width, false);
+			Vertices lSmallVertices = PolygonTools.CreatePolygon(rawSmallData, lSmallTexture.Width, false);
+			Vertices lSmallAltVertices = PolygonTools.CreatePolygon(rawSmallAltData, lSmallAltTexture.Width, false);
+			Vertices lTinyVertices = PolygonTools.CreatePolygon(rawTinyData, lTinyTexture.Width, false);
+			Vertices lTinyAltVertices = PolygonTools.CreatePolygon(rawTinyAltData, lTinyAltTexture.Width, false);
+			Vertices lBreatherVertices = PolygonTools.CreatePolygon(rawBreatherData, lBreatherTexture.Width, false);
 
 			// Shifting by the negative origin centres each outline on the same point the sprite is
 			// drawn around.
-			lVertices.Translate(-LargeDaySprite.Origin);
-			lAltVertices.Translate(-LargeAltDaySprite.Origin);
-			mVertices.Translate(-MediumDaySprite.Origin);
-			mAltVertices.Translate(-MediumAltDaySprite.Origin);
-			sVertices.Translate(-SmallDaySprite.Origin);
-			sAltVertices.Translate(-SmallAltDaySprite.Origin);
-			tVertices.Translate(-TinyDaySprite.Origin);
-			tAltVertices.Translate(-TinyAltDaySprite.Origin);
-			bVertices.Translate(-BreatherDaySprite.Origin);
+			lLargeVertices.Translate(-LargeDaySprite.Origin);
+			lLargeAltVertices.Translate(-LargeAltDaySprite.Origin);
+			lMediumVertices.Translate(-MediumDaySprite.Origin);
+			lMediumAltVertices.Translate(-MediumAltDaySprite.Origin);
+			lSmallVertices.Translate(-SmallDaySprite.Origin);
+			lSmallAltVertices.Translate(-SmallAltDaySprite.Origin);
+			lTinyVertices.Translate(-TinyDaySprite.Origin);
+			lTinyAltVertices.Translate(-TinyAltDaySprite.Origin);
+			lBreatherVertices.Translate(-BreatherDaySprite.Origin);
 
 			// The outline is traced in pixels. Scaling by the size of one pixel in simulation
 			// units brings it into physics space.
 			Vector2 lScale = Units.ToSimUnits(Vector2.One);
-			lVertices.Scale(ref lScale);
-			lAltVertices.Scale(ref lScale);
-			mVertices.Scale(ref lScale);
-			mAltVertices.Scale(ref lScale);
-			sVertices.Scale(ref lScale);
-			sAltVertices.Scale(ref lScale);
-			tVertices.Scale(ref lScale);
-			tAltVertices.Scale(ref lScale);
-			bVertices.Scale(ref lScale);
+			lLargeVertices.Scale(ref lScale);
+			lLargeAltVertices.Scale(ref lScale);
+			lMediumVertices.Scale(ref lScale);
+			lMediumAltVertices.Scale(ref lScale);
+			lSmallVertices.Scale(ref lScale);
+			lSmallAltVertices.Scale(ref lScale);
+			lTinyVertices.Scale(ref lScale);
+			lTinyAltVertices.Scale(ref lScale);
+			lBreatherVertices.Scale(ref lScale);
 
 			// Farseer polygon shapes must be convex, so each traced outline is split into convex
 			// pieces here.
-			LargeVertices = BayazitDecomposer.ConvexPartition(lVertices);
-			LargeAltVertices = BayazitDecomposer.ConvexPartition(lAltVertices);
-			MediumVertices = BayazitDecomposer.ConvexPartition(mVertices);
-			MediumAltVertices = BayazitDecomposer.ConvexPartition(mAltVertices);
-			SmallVertices = BayazitDecomposer.ConvexPartition(sVertices);
-			SmallAltVertices = BayazitDecomposer.ConvexPartition(sAltVertices);
-			TinyVertices = BayazitDecomposer.ConvexPartition(tVertices);
-			TinyAltVertices = BayazitDecomposer.ConvexPartition(tAltVertices);
-			BreatherVertices = BayazitDecomposer.ConvexPartition(bVertices);
+			LargeVertices = BayazitDecomposer.ConvexPartition(lLargeVertices);
+			LargeAltVertices = BayazitDecomposer.ConvexPartition(lLargeAltVertices);
+			MediumVertices = BayazitDecomposer.ConvexPartition(lMediumVertices);
+			MediumAltVertices = BayazitDecomposer.ConvexPartition(lMediumAltVertices);
+			SmallVertices = BayazitDecomposer.ConvexPartition(lSmallVertices);
+			SmallAltVertices = BayazitDecomposer.ConvexPartition(lSmallAltVertices);
+			TinyVertices = BayazitDecomposer.ConvexPartition(lTinyVertices);
+			TinyAltVertices = BayazitDecomposer.ConvexPartition(lTinyAltVertices);
+			BreatherVertices = BayazitDecomposer.ConvexPartition(lBreatherVertices);
 
 			// MaxChunks is 100 * 120 / 10 = 1200. This matches 12000 / 10 simulation units and
 			// 600000 / 500 pixels, so every chunk exists before any group is inserted.

@@ -141,14 +141,14 @@ namespace LorreNor.KingSwing.DebugTools
             Vertices points = new Vertices(vertices);
 
             // Scales by 50 to match Units.DisplayToSimUnitRatio, giving pixel coordinates.
-            Vector2 scale = Vector2.One * 50;
+            Vector2 scale = Vector2.One * Units.DisplayToSimUnitRatio;
             points.Scale(ref scale);
 
             // move points to origin
-            AABB aabbEx = points.GetCollisionBox();
+            AABB aabb = points.GetCollisionBox();
             // Centres the shape on the origin, because the orthographic projection in
             // CreateTexture is centred.
-            points.Translate(-aabbEx.Center);
+            points.Translate(-aabb.Center);
 
             List<Vertices> vertexList;
 
@@ -184,7 +184,7 @@ namespace LorreNor.KingSwing.DebugTools
             }
 
             // Texture size is the bounding-box extent, truncated to whole pixels when converted.
-            Vector2 textureSize = new Vector2(aabbEx.UpperBound.X - aabbEx.LowerBound.X, aabbEx.UpperBound.Y - aabbEx.LowerBound.Y);
+            Vector2 textureSize = new Vector2(aabb.UpperBound.X - aabb.LowerBound.X, aabb.UpperBound.Y - aabb.LowerBound.Y);
 
             return new Texture(name, CreateTexture((int)textureSize.X, (int)textureSize.Y, triangles));
         }
@@ -196,13 +196,13 @@ namespace LorreNor.KingSwing.DebugTools
         private static Texture2D CreateTexture(int width, int height, List<VertexPositionColorTexture[]> fill)
         {
             PresentationParameters pp = smGraphicsDevice.PresentationParameters;
-            RenderTarget2D temp = new RenderTarget2D(smGraphicsDevice, width, height, false, SurfaceFormat.Color, DepthFormat.None, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
+            RenderTarget2D renderTarget = new RenderTarget2D(smGraphicsDevice, width, height, false, SurfaceFormat.Color, DepthFormat.None, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
 
             // Culling is off because triangle winding varies. The rasterizer and sampler states
             // stay set after this method returns.
             smGraphicsDevice.RasterizerState = RasterizerState.CullNone;
             smGraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
-            smGraphicsDevice.SetRenderTarget(temp);
+            smGraphicsDevice.SetRenderTarget(renderTarget);
 
             smGraphicsDevice.Clear(Color.Transparent);
 
@@ -224,7 +224,7 @@ namespace LorreNor.KingSwing.DebugTools
             // texture.
             smGraphicsDevice.SetRenderTarget(null);
 
-            return temp;
+            return renderTarget;
         }
     }
 }
