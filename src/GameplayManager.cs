@@ -125,18 +125,18 @@ namespace LorreNor.KingSwing
 			sWorld = new World(new Vector2(0, 7));
 			sCamera = new Camera();
 			Font font = UIManager.MenuFont;
-			// Menu item positions are centred on a 1280-wide screen and spaced 43 apart, matching
-			// MenuItemHeight. The arrays are indexed by sSelectedIndex.
-			sPauseVectors[0] = new Vector2((int)((1280 - font.MeasureText("resume").X) / 2), 477);
-			sPauseVectors[1] = new Vector2((int)((1280 - font.MeasureText("retry").X) / 2), 477 + 43); 
-			sPauseVectors[2] = new Vector2((int)((1280 - font.MeasureText("modes menu").X) / 2), 477 + 43 * 2);
-			sGameOverVectors[0] = new Vector2((int)((1280 - font.MeasureText("retry").X) / 2), 388);
-			sGameOverVectors[1] = new Vector2((int)((1280 - font.MeasureText("high scores").X) / 2), 388 + 43);
-			sGameOverVectors[2] = new Vector2((int)((1280 - font.MeasureText("modes menu").X) / 2), 388 + 43 * 2);
-			sGameOverVectors[3] = new Vector2((int)((1280 - font.MeasureText("share score").X) / 2), 388 + 43 * 3);
-			sTrialLimitVectors[0] = new Vector2((int)((1280 - font.MeasureText("buy").X) / 2), 431);
-			sTrialLimitVectors[1] = new Vector2((int)((1280 - font.MeasureText("retry").X) / 2), 431 + 43);
-			sTrialLimitVectors[2] = new Vector2((int)((1280 - font.MeasureText("resume").X) / 2), 431 + 43 * 2);
+			// Menu item positions are centred on a 1280-wide screen and spaced MenuItemHeight
+			// apart. The arrays are indexed by sSelectedIndex.
+			sPauseVectors[0] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("resume").X) / 2), 477);
+			sPauseVectors[1] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("retry").X) / 2), 477 + MenuItemHeight); 
+			sPauseVectors[2] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("modes menu").X) / 2), 477 + MenuItemHeight * 2);
+			sGameOverVectors[0] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("retry").X) / 2), 388);
+			sGameOverVectors[1] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("high scores").X) / 2), 388 + MenuItemHeight);
+			sGameOverVectors[2] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("modes menu").X) / 2), 388 + MenuItemHeight * 2);
+			sGameOverVectors[3] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("share score").X) / 2), 388 + MenuItemHeight * 3);
+			sTrialLimitVectors[0] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("buy").X) / 2), 431);
+			sTrialLimitVectors[1] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("retry").X) / 2), 431 + MenuItemHeight);
+			sTrialLimitVectors[2] = new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText("resume").X) / 2), 431 + MenuItemHeight * 2);
 			sStars = Texture.Load("Parallax/Stars");
 			sBackground = Texture.Load("Parallax/Background");
 			sSwishClouds = Texture.Load("Parallax/SwishClouds");
@@ -208,7 +208,7 @@ namespace LorreNor.KingSwing
 				sRope.Update(deltaTime);
 				// The physics step is capped at 1/30 s, so a long frame slows the simulation
 				// instead of making it take one large, unstable step.
-				sWorld.Step(Math.Min(deltaTime, 0.0333333f));
+				sWorld.Step(Math.Min(deltaTime, KingSwing.FixedTimeStep));
 				sRockManager.Update(sCamera);
 				sCamera.Update(deltaTime);
 				// Offset the river this frame
@@ -464,7 +464,7 @@ namespace LorreNor.KingSwing
 			// then the last index is 2 and the menu wraps over three items.
 			case State.Gameover:
 				SignedInGamer gamer = Gamer.SignedInGamers[InputManager.ControllingPlayer];
-                int gamerServices = gamer == null || gamer.Privileges.AllowCommunication != GamerPrivilegeSetting.Blocked ? 3 : 2;
+                int lastGameoverIndex = gamer == null || gamer.Privileges.AllowCommunication != GamerPrivilegeSetting.Blocked ? 3 : 2;
 				HighscoreTable highScores = HighscoreTable.Endless;
 				switch(Mode) 
 				{
@@ -482,13 +482,13 @@ namespace LorreNor.KingSwing
 				{
 					sSelectedIndex--;
 					if(sSelectedIndex < 0)
-						sSelectedIndex = gamerServices;
+						sSelectedIndex = lastGameoverIndex;
 					SoundManager.PlaySound(Owner.NavigateUpDownSound, false, 0, 0);
 				}
 				if(InputManager.IsPressed("MenuDown")) 
 				{
 					sSelectedIndex++;
-					if(sSelectedIndex > gamerServices)
+					if(sSelectedIndex > lastGameoverIndex)
 						sSelectedIndex = 0;
 					SoundManager.PlaySound(Owner.NavigateUpDownSound, false, 0, 0);
 				}
@@ -530,18 +530,18 @@ namespace LorreNor.KingSwing
 			case State.TrialLimit:
 				// The trial-limit menu wraps over buy and retry in trial mode; resume, index 2,
 				// becomes reachable only once the game is no longer a trial.
-				int mistyTodayLefty = Guide.IsTrialMode ? 1 : 2;
+				int lastTrialLimitIndex = Guide.IsTrialMode ? 1 : 2;
 				if(InputManager.IsPressed("MenuUp")) 
 				{
 					sSelectedIndex--;
 					if(sSelectedIndex < 0)
-						sSelectedIndex = mistyTodayLefty;
+						sSelectedIndex = lastTrialLimitIndex;
 					SoundManager.PlaySound(Owner.NavigateUpDownSound, false, 0, 0);
 				}
 				if(InputManager.IsPressed("MenuDown")) 
 				{
 					sSelectedIndex++;
-					if(sSelectedIndex > mistyTodayLefty)
+					if(sSelectedIndex > lastTrialLimitIndex)
 						sSelectedIndex = 0;
 					SoundManager.PlaySound(Owner.NavigateUpDownSound, false, 0, 0);
 				}
@@ -611,14 +611,14 @@ namespace LorreNor.KingSwing
 			// Layers are bottom-aligned to a scene 2160 tall. With LinearWrap, the X of the source
 			// rectangle scrolls each texture endlessly; the fractions give parallax depth, for
 			// example 0.5 moves midground mountains at half the camera speed.
-			graphics.DrawTexture(sBackground, Color.White, new Vector2(0, 2160 - sBackground.Height), new Rectangle(ix, 0, sBackground.Width, sBackground.Height));
+			graphics.DrawTexture(sBackground, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sBackground.Height), new Rectangle(ix, 0, sBackground.Width, sBackground.Height));
 			graphics.DrawTexture(sSwishClouds, Color.White, new Vector2(0, 767), new Rectangle((int)(fx * 0.05f), 0, sSwishClouds.Width, sSwishClouds.Height));
-			graphics.DrawTexture(sFluffyClouds, Color.White, new Vector2(0, 2160 - sFluffyClouds.Height), new Rectangle((int)(fx * 0.2f), 0, sFluffyClouds.Width, sFluffyClouds.Height));
-			graphics.DrawTexture(sBackgroundMountains, Color.White, new Vector2(0, 2160 - sBackgroundMountains.Height), new Rectangle((int)(fx * 0.3f), 0, sBackgroundMountains.Width, sBackgroundMountains.Height));
-			graphics.DrawTexture(sBackMountainFog, Color.White, new Vector2(0, 2160 - sBackMountainFog.Height), new Rectangle( ix, 0, sBackMountainFog.Width, sBackMountainFog.Height));
-			graphics.DrawTexture(sMidgroundMountains, Color.White, new Vector2(0, 2160 - sMidgroundMountains.Height), new Rectangle((int)(fx * 0.5f), 0, sMidgroundMountains.Width, sMidgroundMountains.Height));
-			graphics.DrawTexture(sMidMountainFog, Color.White, new Vector2(0, 2160 - sMidMountainFog.Height), new Rectangle(ix, 0, sMidMountainFog.Width, sMidMountainFog.Height));
-			graphics.DrawTexture(sRiverBase, Color.White, new Vector2(0, 2160 - sRiverBase.Height), new Rectangle(ix, 0, sRiverBase.Width, sRiverBase.Height));
+			graphics.DrawTexture(sFluffyClouds, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sFluffyClouds.Height), new Rectangle((int)(fx * 0.2f), 0, sFluffyClouds.Width, sFluffyClouds.Height));
+			graphics.DrawTexture(sBackgroundMountains, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sBackgroundMountains.Height), new Rectangle((int)(fx * 0.3f), 0, sBackgroundMountains.Width, sBackgroundMountains.Height));
+			graphics.DrawTexture(sBackMountainFog, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sBackMountainFog.Height), new Rectangle( ix, 0, sBackMountainFog.Width, sBackMountainFog.Height));
+			graphics.DrawTexture(sMidgroundMountains, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sMidgroundMountains.Height), new Rectangle((int)(fx * 0.5f), 0, sMidgroundMountains.Width, sMidgroundMountains.Height));
+			graphics.DrawTexture(sMidMountainFog, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sMidMountainFog.Height), new Rectangle(ix, 0, sMidMountainFog.Width, sMidMountainFog.Height));
+			graphics.DrawTexture(sRiverBase, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sRiverBase.Height), new Rectangle(ix, 0, sRiverBase.Width, sRiverBase.Height));
 			// Draw everything with the point sampler again so we don't have to change it for each texture that uses the default
 			graphics.Flush();
 			graphics.SamplerState = SamplerState.PointClamp;
@@ -654,7 +654,7 @@ namespace LorreNor.KingSwing
 			graphics.Transform = transform;
 			// The river source moves with the camera and against sRiverDelta, so it seems to flow
 			// even when the camera stays still.
-			graphics.DrawTexture(sRiver, Color.White, new Vector2(0, 2160 - sRiver.Height), new Rectangle(ix - (int)sRiverDelta, 0, sRiver.Width, sRiver.Height));
+			graphics.DrawTexture(sRiver, Color.White, new Vector2(0, KingSwing.DisplayScreensHigh - sRiver.Height), new Rectangle(ix - (int)sRiverDelta, 0, sRiver.Width, sRiver.Height));
 			graphics.Flush();
 			graphics.SamplerState = SamplerState.PointClamp;
 		}
@@ -691,13 +691,13 @@ namespace LorreNor.KingSwing
 			StringBuilderTools.Append("m");
 			// Distance is right-aligned with a 128 margin, and life icons stack leftward under it,
 			// one icon width each.
-			graphics.DrawOutlinedText(UIManager.MenuFont, StringBuilderTools.Instance, Color.Black, Color.White, new Vector2(1280 - StringBuilderTools.Measure(font).X - 128, 72));
+			graphics.DrawOutlinedText(UIManager.MenuFont, StringBuilderTools.Instance, Color.Black, Color.White, new Vector2(KingSwing.ViewportDisplayWidth - StringBuilderTools.Measure(font).X - 128, 72));
 			StringBuilderTools.Clear();
 			if(Mode == GameMode.Endless) 
 			{
 				for(int i = 0; i < sLives; i++) 
 				{
-					graphics.DrawTexture(sLifeIcon, Color.White, new Vector2(1280 - sLifeIcon.Width * (i + 1) - 128, 72 + UIManager.MenuFont.LineSpacing));
+					graphics.DrawTexture(sLifeIcon, Color.White, new Vector2(KingSwing.ViewportDisplayWidth - sLifeIcon.Width * (i + 1) - 128, 72 + UIManager.MenuFont.LineSpacing));
 				}
 			}
 			if(Guide.IsTrialMode) 
@@ -705,7 +705,7 @@ namespace LorreNor.KingSwing
 				// Left stick control reminder
 				Vector2 iconPosition = new Vector2(128, 520);
 				graphics.DrawSprite(sTrialThumbstick, sThumbstickFrame, iconPosition);
-				graphics.DrawTexture(sTrialPlus, iconPosition + new Vector2(128, (int)((128 - sTrialPlus.Height) / 2)));
+				graphics.DrawTexture(sTrialPlus, iconPosition + new Vector2(128, (128 - sTrialPlus.Height) / 2));
 				graphics.DrawTexture(sTrialA, iconPosition + new Vector2(199, 0));
 			}
 			string buyText = "Buy";
@@ -720,7 +720,7 @@ namespace LorreNor.KingSwing
 			case State.Running:
 				width = buttonX.Width + font.MeasureText(buyText).X;
 	            height = Math.Max(buttonX.Height, font.LineSpacing);
-	            origin = new Vector2((1280 - width) / 2, font.LineSpacing + 72);
+	            origin = new Vector2((KingSwing.ViewportDisplayWidth - width) / 2, font.LineSpacing + 72);
 				origin = new Vector2((int)origin.X, (int)origin.Y);
 				if(Guide.IsTrialMode) 
 				{
@@ -735,7 +735,7 @@ namespace LorreNor.KingSwing
 				Vector2 pausedPosition = (KingSwing.ViewportDisplaySize - pausedSize) / 2;
 				graphics.DrawOutlinedText(font, pausedText, Color.Black, Color.White, new Vector2((int)pausedPosition.X, (int)pausedPosition.Y));
 				destination = sPauseVectors[sSelectedIndex];
-				menuUnderlayPosition = new Vector2((int)((1280 - sMenuUnderlayTex.Width) / 2), (int)(destination.Y + HalfMenuItemHeight - sMenuUnderlayTex.Height / 2));
+				menuUnderlayPosition = new Vector2((1280 - sMenuUnderlayTex.Width) / 2, (int)(destination.Y + HalfMenuItemHeight - sMenuUnderlayTex.Height / 2));
 				graphics.DrawTexture(sMenuUnderlayTex, Color.White, menuUnderlayPosition);
 				graphics.DrawOutlinedText(UIManager.MenuFont, "resume", Color.Black, Color.White, sPauseVectors[0]);
 				graphics.DrawOutlinedText(UIManager.MenuFont, "retry", Color.Black, Color.White, sPauseVectors[1]);
@@ -757,17 +757,17 @@ namespace LorreNor.KingSwing
 				StringBuilderTools.Append("DISTANCE TRAVELED: ");
 				StringBuilderTools.Append((int)sDistanceTraveled);
 				Vector2 gameoverSize = StringBuilderTools.Measure(font);
-				Vector2 gameoverPosition = new Vector2((int)((1280 - gameoverSize.X) / 2), 60 + 100);
+				Vector2 gameoverPosition = new Vector2((int)((KingSwing.ViewportDisplayWidth - gameoverSize.X) / 2), 60 + 100);
 				graphics.DrawText(UIManager.MenuFont, StringBuilderTools.Instance, Color.White, gameoverPosition);
 				StringBuilderTools.Clear();
 				StringBuilderTools.Append("PERSONAL BEST: ");
 				StringBuilderTools.Append((int)PersonalBest);
 				gameoverSize = StringBuilderTools.Measure(font);
-				gameoverPosition = new Vector2((int)((1280 - gameoverSize.X) / 2), 60 + 100 + MenuItemHeight);
+				gameoverPosition = new Vector2((int)((KingSwing.ViewportDisplayWidth - gameoverSize.X) / 2), 60 + 100 + MenuItemHeight);
 				graphics.DrawText(UIManager.MenuFont, StringBuilderTools.Instance, Color.White, gameoverPosition);
 				StringBuilderTools.Clear();
 				destination = sGameOverVectors[sSelectedIndex];
-				menuUnderlayPosition = new Vector2((int)((1280 - sMenuUnderlayTex.Width) / 2), (int)(destination.Y + HalfMenuItemHeight - sMenuUnderlayTex.Height / 2));
+				menuUnderlayPosition = new Vector2((1280 - sMenuUnderlayTex.Width) / 2, (int)(destination.Y + HalfMenuItemHeight - sMenuUnderlayTex.Height / 2));
 				graphics.DrawTexture(sMenuUnderlayTex, Color.White, menuUnderlayPosition);
 				graphics.DrawText(UIManager.MenuFont, "retry", Color.White, sGameOverVectors[0]);
 				graphics.DrawText(UIManager.MenuFont, "high scores", Color.White, sGameOverVectors[1]);
@@ -794,7 +794,7 @@ namespace LorreNor.KingSwing
 				Vector2 trialLimitPosition = (KingSwing.ViewportDisplaySize - trialLimitSize) / 2;
 				graphics.DrawOutlinedText(UIManager.MenuFont, trialLimitText, Color.Black, Color.White, trialLimitPosition);
 				destination = sTrialLimitVectors[sSelectedIndex];
-				menuUnderlayPosition = new Vector2((int)((1280 - sMenuUnderlayTex.Width) / 2), (int)(destination.Y + HalfMenuItemHeight - sMenuUnderlayTex.Height / 2));
+				menuUnderlayPosition = new Vector2((1280 - sMenuUnderlayTex.Width) / 2, (int)(destination.Y + HalfMenuItemHeight - sMenuUnderlayTex.Height / 2));
 				graphics.DrawTexture(sMenuUnderlayTex, Color.White, menuUnderlayPosition);
 				graphics.DrawOutlinedText(UIManager.MenuFont, "buy", Color.Black, Color.White, sTrialLimitVectors[0]);
 				graphics.DrawOutlinedText(UIManager.MenuFont, "retry", Color.Black, Color.White, sTrialLimitVectors[1]);
@@ -815,7 +815,7 @@ namespace LorreNor.KingSwing
 			{
 				StringBuilderTools.Append("evaluation mode");
 				Vector2 trialSize = StringBuilderTools.Measure(UIManager.MenuFont);
-				graphics.DrawOutlinedText(UIManager.MenuFont, StringBuilderTools.Instance, Color.Black, Color.White, new Vector2((int)((1280 - trialSize.X) / 2), 72));
+				graphics.DrawOutlinedText(UIManager.MenuFont, StringBuilderTools.Instance, Color.Black, Color.White, new Vector2((int)((KingSwing.ViewportDisplayWidth - trialSize.X) / 2), 72));
 				StringBuilderTools.Clear();
 			}
 			if(!InputManager.ControllingGamepadAdapter.CurrentState.IsConnected) 
@@ -893,7 +893,7 @@ namespace LorreNor.KingSwing
 			if(sRope.State != RopeState.None)
 				sRope.Remove();
 			// Update the world once so the bodies can be detected again right after the reset
-			sWorld.Step(0.0333333f);
+			sWorld.Step(KingSwing.FixedTimeStep);
 			// Move the camera and add the player to any middleware that needs it
 			sCamera.FocusBody = Player.Body;
 			sSelectedIndex = 0;
