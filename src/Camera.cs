@@ -37,7 +37,7 @@ namespace LorreNor.KingSwing
             // The bounds are centred on the origin, for example a left edge at -640 and a top edge
             // at -360.
             mBounds = new Rectangle(-halfWidth, -halfHeight, width, height);
-            mHalfScreen = new Vector2((float)halfWidth, (float)halfHeight);
+            mHalfScreen = new Vector2(halfWidth, halfHeight);
         }
 
         #endregion Constructors

@@ -27,8 +27,8 @@ namespace LorreNor.KingSwing
             // Only player fixtures register contacts with this body.
             mBody.CollidesWith = Categories.Player;
             // The strip spans y from -thickness to +thickness around its position, so subtracting
-            // thickness puts its lower edge exactly at 43.199997.
-            mBody.Position = new Vector2(0, 43.199997F - thickness);
+            // thickness puts its lower edge exactly at SimScreensHigh.
+            mBody.Position = new Vector2(0, KingSwing.SimScreensHigh - thickness);
             mBody.OnCollision += PlayerCollision;
         }
 

@@ -96,11 +96,9 @@ namespace LorreNor.KingSwing
         {
             get
             {
-                double theta = mRightForearm.Rotation;
-                
                 // ForearmAnchor is rotated by the forearm's rotation, so the grapple leaves from
                 // the same point that the rope joint holds.
-                return mRightForearm.Position + Vector2.Transform(ForearmAnchor, Matrix.CreateRotationZ((float)theta));
+                return mRightForearm.Position + Vector2.Transform(ForearmAnchor, Matrix.CreateRotationZ(mRightForearm.Rotation));
             }
         }
         

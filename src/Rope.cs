@@ -80,8 +80,6 @@ namespace LorreNor.KingSwing
         #region Constructor
 
         public Rope() {
-            Player p = GameplayManager.Player;
-
             mDayTex = Texture.Load("Environment/Rope/Day/Vine");
             mNightTex = Texture.Load("Environment/Rope/Night/Vine");
         }

@@ -64,22 +64,22 @@ namespace LorreNor.KingSwing
         /// Truncation loses a lot here. For example, a width of 75 px becomes 1.5 and is cut to 1,
         /// and anything under 50 px becomes 0.
         /// </summary>
-        public static Rectangle ToSimUnits(Rectangle simUnits)
+        public static Rectangle ToSimUnits(Rectangle displayUnits)
         {
             return new Rectangle(
-                (int)(SimToDisplayUnitRatio * simUnits.X),
-                (int)(SimToDisplayUnitRatio * simUnits.Y),
-                (int)(SimToDisplayUnitRatio * simUnits.Width),
-                (int)(SimToDisplayUnitRatio * simUnits.Height));
+                (int)(SimToDisplayUnitRatio * displayUnits.X),
+                (int)(SimToDisplayUnitRatio * displayUnits.Y),
+                (int)(SimToDisplayUnitRatio * displayUnits.Width),
+                (int)(SimToDisplayUnitRatio * displayUnits.Height));
         }
 
-        public static RectangleF ToSimUnits(RectangleF simUnits)
+        public static RectangleF ToSimUnits(RectangleF displayUnits)
         {
             return new RectangleF(
-                SimToDisplayUnitRatio * simUnits.X,
-                SimToDisplayUnitRatio * simUnits.Y,
-                SimToDisplayUnitRatio * simUnits.Width,
-                SimToDisplayUnitRatio * simUnits.Height);
+                SimToDisplayUnitRatio * displayUnits.X,
+                SimToDisplayUnitRatio * displayUnits.Y,
+                SimToDisplayUnitRatio * displayUnits.Width,
+                SimToDisplayUnitRatio * displayUnits.Height);
         }
     }
 }
