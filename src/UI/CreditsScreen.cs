@@ -73,7 +73,7 @@ namespace LorreNor.KingSwing.UI
                     font = UIManager.MenuFont;
 
                 graphics.DrawOutlinedText(font, mCredits[i],
-                    Color.Black, Color.White, new Vector2((int)((1280 - font.MeasureText(mCredits[i]).X) / 2), 200 + (i * 40)));
+                    Color.Black, Color.White, new Vector2((int)((KingSwing.ViewportDisplayWidth - font.MeasureText(mCredits[i]).X) / 2), 200 + (i * 40)));
             }
 
             string backText = "Back";
@@ -82,7 +82,7 @@ namespace LorreNor.KingSwing.UI
             float width = ButtonB.Width + 120;
             // Height uses the measured text height, whereas the tutorial screens use the font's
             // line spacing.
-            float height = Math.Max((float)ButtonB.Height, textSize.Y);
+            float height = Math.Max(ButtonB.Height, textSize.Y);
 
             // Same bottom-right anchor as the tutorial prompts: 128 pixels in and 72 up, truncated
             // to whole pixels.

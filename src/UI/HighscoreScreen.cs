@@ -311,12 +311,12 @@ namespace LorreNor.KingSwing.UI
             Vector2 groupSize = UIManager.MenuFont.MeasureText(groupText);
             // Centered on a fixed 1280-wide layout; the group title sits at y 106 and the mode
             // title at y 146.
-            Vector2 groupPosition = new Vector2((1280 - groupSize.X) / 2, 106);
+            Vector2 groupPosition = new Vector2((KingSwing.ViewportDisplayWidth - groupSize.X) / 2, 106);
             graphics.DrawText(menuFont, groupText, Color.White, groupPosition);
 
             string tableText = mModeNames[mSelectedTableIndex];
             Vector2 tableSize = UIManager.MenuFont.MeasureText(tableText);
-            Vector2 tablePosition = new Vector2((int)((1280 - tableSize.X) / 2), 146);
+            Vector2 tablePosition = new Vector2((int)((KingSwing.ViewportDisplayWidth - tableSize.X) / 2), 146);
             graphics.DrawText(menuFont, tableText, Color.White, tablePosition);
 
             // Arrow offset grows linearly to 15 pixels; halfway through the cycle it is 7.5.
@@ -329,12 +329,12 @@ namespace LorreNor.KingSwing.UI
                 indicatorVOffset += 106;
                 // The vertical arrow sits under the group row pointing down, or above the mode
                 // row, to show the other row.
-                graphics.DrawTexture(DirectionIndicatorVertical, new Vector2((int)((1280 - DirectionIndicatorVertical.Width) / 2f), 106 + 84), SpriteEffects.FlipVertically);
+                graphics.DrawTexture(DirectionIndicatorVertical, new Vector2((int)((KingSwing.ViewportDisplayWidth - DirectionIndicatorVertical.Width) / 2f), 106 + 84), SpriteEffects.FlipVertically);
             }
             else
             {
                 indicatorVOffset += 146;
-                graphics.DrawTexture(DirectionIndicatorVertical, new Vector2((int)((1280 - DirectionIndicatorVertical.Width) / 2f), 72));
+                graphics.DrawTexture(DirectionIndicatorVertical, new Vector2((int)((KingSwing.ViewportDisplayWidth - DirectionIndicatorVertical.Width) / 2f), 72));
             }
 
             // Only the arrow on the side being pressed moves outward; the other stays put.
@@ -441,7 +441,7 @@ namespace LorreNor.KingSwing.UI
                 {
                     float triggerWidth = LeftTrigger.Width * 2 + 40;
                     float triggerHeight = LeftTrigger.Height;
-                    Vector2 triggerPosition = new Vector2((int)((1280 - triggerWidth) / 2), 720 - (triggerHeight + 72));
+                    Vector2 triggerPosition = new Vector2((int)((KingSwing.ViewportDisplayWidth - triggerWidth) / 2), KingSwing.ViewportDisplayHeight - (triggerHeight + 72));
                     graphics.DrawTexture(LeftTrigger, triggerPosition);
                     graphics.DrawTexture(RightTrigger, triggerPosition + new Vector2(triggerWidth - LeftTrigger.Width, 0));
 
@@ -458,11 +458,11 @@ namespace LorreNor.KingSwing.UI
 
             string purchaseText = "Buy";
             string backText = "Back";
-            float Xwidth = ButtonB.Width + 120;
-            float height = (float)Math.Max(ButtonB.Height, menuFont.LineSpacing);
+            float width = ButtonB.Width + 120;
+            float height = Math.Max(ButtonB.Height, menuFont.LineSpacing);
             // Anchors the Back button 128 pixels from the right edge and 72 from the bottom; Buy
             // is drawn one row above it.
-            Vector2 buttonPosition = KingSwing.ViewportDisplaySize - new Vector2(Xwidth + 128, height + 72);
+            Vector2 buttonPosition = KingSwing.ViewportDisplaySize - new Vector2(width + 128, height + 72);
             buttonPosition = new Vector2((int)buttonPosition.X, (int)buttonPosition.Y);
 
             // Draw Purchase
@@ -475,7 +475,7 @@ namespace LorreNor.KingSwing.UI
             }
 
             // Draw Back
-            graphics.DrawTexture(ButtonB, Color.White, new Vector2(buttonPosition.X, (float)(int)(buttonPosition.Y + (height - ButtonB.Height) / 2)));
+            graphics.DrawTexture(ButtonB, Color.White, new Vector2(buttonPosition.X, (int)(buttonPosition.Y + (height - ButtonB.Height) / 2)));
             graphics.DrawOutlinedText(UIManager.MenuFont, backText, Color.Black, Color.White, new Vector2(buttonPosition.X + ButtonB.Width, (int)(buttonPosition.Y + (height - menuFont.LineSpacing) / 2)));
 
             #endregion

@@ -156,7 +156,7 @@ namespace LorreNor.KingSwing.UI
             // The overlay's bottom edge is placed at Y = 720, for example Y = 520 for a
             // 200-pixel-tall texture, which assumes a 720-pixel-high screen.
             graphics.DrawTexture(mCloudOverlay, Color.White, 
-                                 new Vector2(0f, 720f - mCloudOverlay.Height),
+                                 new Vector2(0f, KingSwing.ViewportDisplayHeight - mCloudOverlay.Height),
                                  new Rectangle((int)mCloudDelta, 0,
                                                mCloudOverlay.Width,
                                                mCloudOverlay.Height));
@@ -180,8 +180,8 @@ namespace LorreNor.KingSwing.UI
                                     new Vector2(buttonWidth + 128, buttonHeight + 72));
 
             //round the location of the button to prevent subpixel messes
-            buttonOffset = new Vector2((float)(int)buttonOffset.X,
-                                       (float)(int)buttonOffset.Y);
+            buttonOffset = new Vector2((int)buttonOffset.X,
+                                       (int)buttonOffset.Y);
 
             //check if the game is in trial mode
             if (Guide.IsTrialMode)
@@ -190,21 +190,21 @@ namespace LorreNor.KingSwing.UI
                 // why buttonHeight is subtracted. It draws ButtonX but centres and offsets using
                 // ButtonY's size.
                 graphics.DrawTexture(ButtonX, Color.White,
-                                     new Vector2(buttonOffset.X, (float)(int)(buttonOffset.Y + ((buttonHeight - ButtonY.Height) / 2f) - buttonHeight)));
+                                     new Vector2(buttonOffset.X, (int)(buttonOffset.Y + ((buttonHeight - ButtonY.Height) / 2f) - buttonHeight)));
                 graphics.DrawOutlinedText(UIManager.MenuFont, buyText,
                                           Color.Black, Color.White,
                                           new Vector2(buttonOffset.X + ButtonY.Width,
-                                          (float)(int)(buttonOffset.Y + ((buttonHeight - font.LineSpacing) / 2f) - buttonHeight)));
+                                          (int)(buttonOffset.Y + ((buttonHeight - font.LineSpacing) / 2f) - buttonHeight)));
             }
 
             // The accept prompt always sits in the bottom row. Each Y value is truncated to an int
             // so the image and text land on whole pixels.
             graphics.DrawTexture(ButtonA, Color.White,
-                                 new Vector2(buttonOffset.X, (float)(int)(buttonOffset.Y + ((buttonHeight - ButtonA.Height) / 2f))));
+                                 new Vector2(buttonOffset.X, (int)(buttonOffset.Y + ((buttonHeight - ButtonA.Height) / 2f))));
             graphics.DrawOutlinedText(UIManager.MenuFont, acceptText,
                                       Color.Black, Color.White,
                                       new Vector2(buttonOffset.X + ButtonA.Width,
-                                      (float)(int)(buttonOffset.Y + ((buttonHeight - font.LineSpacing) / 2f))));
+                                      (int)(buttonOffset.Y + ((buttonHeight - font.LineSpacing) / 2f))));
         }
 
         #endregion

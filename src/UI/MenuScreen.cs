@@ -59,7 +59,7 @@ namespace LorreNor.KingSwing.UI {
                 MenuEntry entry = mMenuEntries[SelectedIndex];
                 // The underlay is centered horizontally and vertically on the selected entry.
                 // Casting to int keeps it on whole pixels.
-                Vector2 position = new Vector2((int)((1280f - MenuUnderlay.Width) / 2f), (int)(entry.Position.Y + entry.Height / 2f - MenuUnderlay.Height / 2f));
+                Vector2 position = new Vector2((int)((KingSwing.ViewportDisplayWidth - MenuUnderlay.Width) / 2f), (int)(entry.Position.Y + entry.Height / 2f - MenuUnderlay.Height / 2f));
                 graphics.DrawTexture(MenuUnderlay, Color.White, position);
             }
 
@@ -73,7 +73,7 @@ namespace LorreNor.KingSwing.UI {
                 Vector2 size = UIManager.MenuFont.MeasureText(selectedEntry.Description);
                 // The description of the selected entry is centered horizontally at a fixed y of
                 // 600.
-                Vector2 position = new Vector2((int)((1280f - size.X) / 2f), 600);
+                Vector2 position = new Vector2((int)((KingSwing.ViewportDisplayWidth - size.X) / 2f), 600);
                 graphics.DrawOutlinedText(UIManager.MenuFont, selectedEntry.Description, Color.Black, MenuEntry.Color, position);
             }
         }
@@ -101,7 +101,7 @@ namespace LorreNor.KingSwing.UI {
             for (int i = 0; i < mMenuEntries.Count; i++) {
                 MenuEntry entry = mMenuEntries[i];
 
-                entry.Position = new Vector2((int)((1280f - entry.Width) / 2f), (int)(menuYStart + scrollDistance));
+                entry.Position = new Vector2((int)((KingSwing.ViewportDisplayWidth - entry.Width) / 2f), (int)(menuYStart + scrollDistance));
                 scrollDistance += entry.Height;
             }
         }

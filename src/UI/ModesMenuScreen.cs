@@ -329,7 +329,7 @@ namespace LorreNor.KingSwing.UI {
                             // past the last goes to 0.
                             mSelectedIndex--;
                             if (mSelectedIndex < 0) {
-                                mSelectedIndex = (int) (mModes.Length - 1);
+                                mSelectedIndex = mModes.Length - 1;
                             }
 
                             Audio.SoundManager.PlaySound(NavigateUpDownSound);
@@ -398,7 +398,7 @@ namespace LorreNor.KingSwing.UI {
             switch (mState) {
                 case State.SelectingMode:
                     // Draw the underlay
-                    pos = new Vector2((int) ((1280f - MenuUnderlay.Width) / 2f), (int) (mModeBaseY + mSelectedIndex * lineSpacing + lineSpacing / 2f - MenuUnderlay.Height / 2f));
+                    pos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - MenuUnderlay.Width) / 2f), (int) (mModeBaseY + mSelectedIndex * lineSpacing + lineSpacing / 2f - MenuUnderlay.Height / 2f));
                     graphics.DrawTexture(MenuUnderlay, Color.White, pos);
 
                     // Draw the menu options
@@ -406,7 +406,7 @@ namespace LorreNor.KingSwing.UI {
                         mode = mModes[i];
 
                         width = menuFont.MeasureText(mode).X;
-                        pos = new Vector2((int) ((1280f - width) / 2), (int) (mModeBaseY + i * lineSpacing));
+                        pos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) (mModeBaseY + i * lineSpacing));
                         // In trial mode, every mode except Endless is drawn greyed to show it
                         // cannot be chosen.
                         color = Guide.IsTrialMode && i != 0 ? Color.DimGray : Color.White;
@@ -418,7 +418,7 @@ namespace LorreNor.KingSwing.UI {
                     string description = mDescriptions[mSelectedIndex];
 
                     width = menuFont.MeasureText(description).X;
-                    descPos = new Vector2((int) ((1280f - width) / 2), (int) mDescBaseY);
+                    descPos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) mDescBaseY);
 
                     graphics.DrawOutlinedText(menuFont, description, Color.Black, Color.White, descPos);
 
@@ -430,7 +430,7 @@ namespace LorreNor.KingSwing.UI {
                         mode = mModes[i];
 
                         width = menuFont.MeasureText(mode).X;
-                        pos = new Vector2((int) ((1280f - width) / 2), (int) (mModeBaseY + i * lineSpacing));
+                        pos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) (mModeBaseY + i * lineSpacing));
                         if (i != mSelectedIndex) {
                             color = Guide.IsTrialMode && i != 0 ? Color.DimGray : Color.White;
                             graphics.DrawOutlinedText(menuFont, mode, Color.Black * inverseNormalized, color * inverseNormalized, pos);
@@ -443,7 +443,7 @@ namespace LorreNor.KingSwing.UI {
                     width = menuFont.MeasureText(mode).X;
                     // The selected title slides from its row toward mTimeBaseY as normalized goes
                     // from 0 to 1. The Max keeps the slide offset from going negative.
-                    pos = new Vector2((int) ((1280f - width) / 2), (int) (mModeBaseY + mSelectedIndex * lineSpacing + Math.Max(normalized * (mTimeBaseY - mModeBaseY - mSelectedIndex * lineSpacing), 0)));
+                    pos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) (mModeBaseY + mSelectedIndex * lineSpacing + Math.Max(normalized * (mTimeBaseY - mModeBaseY - mSelectedIndex * lineSpacing), 0)));
 
                     graphics.DrawOutlinedText(menuFont, mode, Color.Black, Color.White, pos);
 
@@ -451,7 +451,7 @@ namespace LorreNor.KingSwing.UI {
                     description = mDescriptions[mSelectedIndex];
 
                     width = menuFont.MeasureText(description).X;
-                    descPos = new Vector2((int) ((1280f - width) / 2), (int) mDescBaseY);
+                    descPos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) mDescBaseY);
 
                     graphics.DrawOutlinedText(menuFont, description, Color.Black * inverseNormalized, Color.White * inverseNormalized, descPos);
 
@@ -474,7 +474,7 @@ namespace LorreNor.KingSwing.UI {
                         mode = mModes[i];
 
                         width = menuFont.MeasureText(mode).X;
-                        pos = new Vector2((int) ((1280f - width) / 2), (int) (mModeBaseY + i * lineSpacing));
+                        pos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) (mModeBaseY + i * lineSpacing));
                         if (i != mSelectedIndex) {
                             color = Guide.IsTrialMode && i != 0 ? Color.DimGray : Color.White;
                             graphics.DrawOutlinedText(menuFont, mode, Color.Black * inverseNormalized, color * inverseNormalized, pos);
@@ -485,7 +485,7 @@ namespace LorreNor.KingSwing.UI {
                     mode = mModes[mSelectedIndex];
 
                     width = menuFont.MeasureText(mode).X;
-                    pos = new Vector2((int) ((1280f - width) / 2), (int) (mModeBaseY + mSelectedIndex * lineSpacing + Math.Max(normalized * (mTimeBaseY - mModeBaseY - mSelectedIndex * lineSpacing), 0)));
+                    pos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) (mModeBaseY + mSelectedIndex * lineSpacing + Math.Max(normalized * (mTimeBaseY - mModeBaseY - mSelectedIndex * lineSpacing), 0)));
 
                     graphics.DrawOutlinedText(menuFont, mode, Color.Black, Color.White, pos);
 
@@ -493,7 +493,7 @@ namespace LorreNor.KingSwing.UI {
                     description = mDescriptions[mSelectedIndex];
 
                     width = menuFont.MeasureText(description).X;
-                    descPos = new Vector2((int) ((1280f - width) / 2), (int) mDescBaseY);
+                    descPos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) mDescBaseY);
 
                     graphics.DrawOutlinedText(menuFont, description, Color.Black * inverseNormalized, Color.White * inverseNormalized, descPos);
 
@@ -514,7 +514,7 @@ namespace LorreNor.KingSwing.UI {
                     mode = mModes[mSelectedIndex];
 
                     width = menuFont.MeasureText(mode).X;
-                    pos = new Vector2((int) ((1280f - width) / 2), (int) mTimeBaseY);
+                    pos = new Vector2((int) ((KingSwing.ViewportDisplayWidth - width) / 2), (int) mTimeBaseY);
 
                     graphics.DrawOutlinedText(menuFont, mode, Color.Black, Color.White, pos);
 
@@ -567,8 +567,8 @@ namespace LorreNor.KingSwing.UI {
                     break;
             }
 
-            var framedButtons = "Buy";
-            var select = "Accept";
+            var buyText = "Buy";
+            var acceptText = "Accept";
             var cancelText = "Back";
 
             const float BorderX = 128f;
@@ -586,11 +586,11 @@ namespace LorreNor.KingSwing.UI {
             if (Guide.IsTrialMode) {
                 // The Buy hint sits two rows above Back and is only drawn in trial mode.
                 graphics.DrawTexture(ButtonX, Color.White, new Vector2(buttonPos.X, (int) (buttonPos.Y + (maxHeight - ButtonY.Height) / 2f) - maxHeight * 2));
-                graphics.DrawOutlinedText(UIManager.MenuFont, framedButtons, Color.Black, Color.White, new Vector2(buttonPos.X + ButtonY.Width, (int) (buttonPos.Y + (maxHeight - menuFont.LineSpacing) / 2f - maxHeight * 2)));
+                graphics.DrawOutlinedText(UIManager.MenuFont, buyText, Color.Black, Color.White, new Vector2(buttonPos.X + ButtonY.Width, (int) (buttonPos.Y + (maxHeight - menuFont.LineSpacing) / 2f - maxHeight * 2)));
             }
 
             graphics.DrawTexture(ButtonA, Color.White, new Vector2(buttonPos.X, (int) (buttonPos.Y + (maxHeight - ButtonA.Height) / 2f) - maxHeight));
-            graphics.DrawOutlinedText(UIManager.MenuFont, select, Color.Black, Color.White, new Vector2(buttonPos.X + ButtonA.Width, (int) (buttonPos.Y + (maxHeight - menuFont.LineSpacing) / 2f) - maxHeight));
+            graphics.DrawOutlinedText(UIManager.MenuFont, acceptText, Color.Black, Color.White, new Vector2(buttonPos.X + ButtonA.Width, (int) (buttonPos.Y + (maxHeight - menuFont.LineSpacing) / 2f) - maxHeight));
 
             graphics.DrawTexture(ButtonB, Color.White, new Vector2(buttonPos.X, (int) (buttonPos.Y + (maxHeight - ButtonB.Height) / 2f)));
             graphics.DrawOutlinedText(UIManager.MenuFont, cancelText, Color.Black, Color.White, new Vector2(buttonPos.X + ButtonB.Width, (int) (buttonPos.Y + (maxHeight - menuFont.LineSpacing) / 2f)));

@@ -296,11 +296,11 @@ namespace LorreNor.KingSwing.UI
 
             // Shows master volume as a 0 to 10 step count; for example 0.7 gives "7". Each value
             // is centred in a 400 pixel wide area starting at x 665.
-            string gorePercentage = ((int)Math.Round(SoundManager.MasterVolume * 10)).ToString();
-            var gorePercentageSize = font.MeasureText(gorePercentage);
+            string masterPercentage = ((int)Math.Round(SoundManager.MasterVolume * 10)).ToString();
+            var masterPercentageSize = font.MeasureText(masterPercentage);
 
-            graphics.DrawOutlinedText(font, gorePercentage, Color.Black, Color.White,
-                                      new Vector2((int)(665 + (400 - gorePercentageSize.X)/2), 224));
+            graphics.DrawOutlinedText(font, masterPercentage, Color.Black, Color.White,
+                                      new Vector2((int)(665 + (400 - masterPercentageSize.X)/2), 224));
 
             string effectsPercentage = ((int)Math.Round(SoundManager.EffectVolume * 10)).ToString();
             var effectsPercentageSize = font.MeasureText(effectsPercentage);
@@ -326,16 +326,16 @@ namespace LorreNor.KingSwing.UI
             // Back hint in the bottom-right corner: the B button image, then the label, both
             // centred vertically in the taller of the two, with positions truncated to whole
             // pixels.
-            string s = "Back";
-            var size = UIManager.MenuFont.MeasureText(s);
+            string backText = "Back";
+            var size = UIManager.MenuFont.MeasureText(backText);
             float width = ButtonB.Width + 120;
             float height = Math.Max(ButtonB.Height, size.Y);
-            var vector = KingSwing.ViewportDisplaySize - new Vector2(width + 128, height + 72);
-            vector = new Vector2((int)vector.X, (int)vector.Y);
+            var position = KingSwing.ViewportDisplaySize - new Vector2(width + 128, height + 72);
+            position = new Vector2((int)position.X, (int)position.Y);
             graphics.DrawTexture(ButtonB, Color.White,
-                                 new Vector2(vector.X, (int)(vector.Y + (height - ButtonB.Height) / 2)));
-            graphics.DrawOutlinedText(UIManager.MenuFont, s,
-                                      Color.Black, Color.White, new Vector2(vector.X + ButtonB.Width, (int)(vector.Y + (height - size.Y) / 2)));
+                                 new Vector2(position.X, (int)(position.Y + (height - ButtonB.Height) / 2)));
+            graphics.DrawOutlinedText(UIManager.MenuFont, backText,
+                                      Color.Black, Color.White, new Vector2(position.X + ButtonB.Width, (int)(position.Y + (height - size.Y) / 2)));
         }
 
         private void ChangeMasterVolume(float amount)

@@ -100,7 +100,7 @@ namespace LorreNor.KingSwing.UI {
         public virtual void Draw(Graphics graphics, GameTime gameTime) {
             if (Background != null) {
                 // Centers the background on the 1280x720 screen buffer.
-                Vector2 position = new Vector2(1280 - Background.Width, 720 - Background.Height) / 2f;
+                Vector2 position = new Vector2(KingSwing.ViewportDisplayWidth - Background.Width, KingSwing.ViewportDisplayHeight - Background.Height) / 2f;
                 graphics.DrawTexture(Background, Color.White, position);
             }
         }

@@ -113,7 +113,7 @@ namespace LorreNor.KingSwing.UI
             // Alpha goes from 0 to 1 with the fade timer.
             float alpha = mElapsedFadeTime / FadeTime;
             graphics.DrawText(UIManager.MenuFont, title,
-                Color.White * alpha, new Vector2((float)(int)position.X, (float)(int)position.Y));
+                Color.White * alpha, new Vector2((int)position.X, (int)position.Y));
         }
         #endregion
     }

@@ -16,7 +16,7 @@ namespace LorreNor.KingSwing.UI
             this.Description = "release the grapple by pressing 'A' again.";
             // Centres the text on x = 640, half of a 1280-pixel width, and truncates to a whole
             // pixel.
-            this.DescriptionPosition = new Vector2((int)(640 - (UIManager.MenuFont.MeasureText(Description).X / 2)), 60);
+            this.DescriptionPosition = new Vector2((int)(KingSwing.HalfViewportDisplayWidth - (UIManager.MenuFont.MeasureText(Description).X / 2)), 60);
 		}
 	}
 }

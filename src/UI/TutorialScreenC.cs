@@ -15,7 +15,7 @@ namespace LorreNor.KingSwing.UI
 
             this.Description = "grab onto the bird if you can!";
             // Same centring as the other pages, placed lower at y = 360.
-            this.DescriptionPosition = new Vector2((int)(640 - (UIManager.MenuFont.MeasureText(Description).X / 2)), 360);
+            this.DescriptionPosition = new Vector2((int)(KingSwing.HalfViewportDisplayWidth - (UIManager.MenuFont.MeasureText(Description).X / 2)), 360);
 		}
 	}
 }

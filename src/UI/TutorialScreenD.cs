@@ -22,7 +22,7 @@ namespace LorreNor.KingSwing.UI
 
             // Centred on x = 640. The four lines make the text block taller than on the other
             // pages.
-            this.DescriptionPosition = new Vector2((int)(640 - (UIManager.MenuFont.MeasureText(Description).X / 2)), 300);
+            this.DescriptionPosition = new Vector2((int)(KingSwing.HalfViewportDisplayWidth - (UIManager.MenuFont.MeasureText(Description).X / 2)), 300);
 		}
 	}
 }
