@@ -109,7 +109,7 @@ namespace LorreNor.KingSwing
         /// </summary>
         /// <param name="relativePath">The file path of this asset.</param>
         /// <returns>A texture managed asset.</returns>
-        public new static Texture Load(string relativePath, bool associate)
+        public static Texture Load(string relativePath, bool associate)
         {
             // The content manager is always asked first, even when an associated texture already
             // exists.
