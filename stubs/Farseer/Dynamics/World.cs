@@ -175,6 +175,9 @@ namespace Farseer.Dynamics
         private void UpdateContacts()
         {
             List<Fixture> fixtures = GetEnabledFixtures();
+            Vector2[] lower = new Vector2[fixtures.Count], upper = new Vector2[fixtures.Count];
+            for (int i = 0; i < fixtures.Count; i++)
+                GetSweptAABB(fixtures[i], out lower[i], out upper[i]);
             HashSet<(Fixture, Fixture)> touching = new HashSet<(Fixture, Fixture)>();
             List<(Fixture, Fixture)> started = new List<(Fixture, Fixture)>();
             for (int i = 0; i < fixtures.Count; i++)
@@ -182,8 +185,6 @@ namespace Farseer.Dynamics
                 Fixture a = fixtures[i];
                 if (a.Body.BodyType != BodyType.Dynamic)
                     continue;
-                Vector2 lowerA, upperA;
-                GetSweptAABB(a, out lowerA, out upperA);
                 for (int j = 0; j < fixtures.Count; j++)
                 {
                     Fixture b = fixtures[j];
@@ -191,9 +192,7 @@ namespace Farseer.Dynamics
                         || (a.mCollidesWith & b.CollisionCategories) == 0
                         || (b.mCollidesWith & a.CollisionCategories) == 0)
                         continue;
-                    Vector2 lowerB, upperB;
-                    GetSweptAABB(b, out lowerB, out upperB);
-                    if (lowerA.X > upperB.X || lowerB.X > upperA.X || lowerA.Y > upperB.Y || lowerB.Y > upperA.Y)
+                    if (lower[i].X > upper[j].X || lower[j].X > upper[i].X || lower[i].Y > upper[j].Y || lower[j].Y > upper[i].Y)
                         continue;
                     (Fixture, Fixture) pair = a.mId < b.mId ? (a, b) : (b, a);
                     touching.Add(pair);
