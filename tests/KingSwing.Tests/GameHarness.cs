@@ -52,6 +52,14 @@ namespace LorreNor.KingSwing.Tests
         /// </summary>
         public static string ConfigFolder { get; private set; }
 
+        /// <summary>
+        /// The file the save device keeps the score tables in.
+        /// </summary>
+        public static string ScoreFile
+        {
+            get { return Path.Combine(ConfigFolder, "King Swing", "Highscores.txt"); }
+        }
+
         #endregion
 
         #region Game
@@ -230,8 +238,7 @@ namespace LorreNor.KingSwing.Tests
         /// </summary>
         public static void WaitModesMenu(string state)
         {
-            FieldInfo field = typeof(ModesMenuScreen).GetField("mState", BindingFlags.Instance | BindingFlags.NonPublic);
-            WaitFor(() => field.GetValue(AssetManager.Find<Screen>("Modes Menu")).ToString() == state, "the modes menu's " + state);
+            WaitFor(() => Field<object>(AssetManager.Find<Screen>("Modes Menu"), "mState").ToString() == state, "the modes menu's " + state);
         }
 
         /// <summary>
@@ -276,6 +283,17 @@ namespace LorreNor.KingSwing.Tests
         #endregion
 
         #region Private state
+
+        /// <summary>
+        /// Reads a private instance field of the object's class or of one of its base classes.
+        /// </summary>
+        public static T Field<T>(object target, string name)
+        {
+            Type type = target.GetType();
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
+                type = type.BaseType;
+            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
 
         /// <summary>
         /// Reads a static field of GameplayManager that the game keeps private.
@@ -323,10 +341,7 @@ namespace LorreNor.KingSwing.Tests
                 if (top != null && (ScreenHistory.Count == 0 || ScreenHistory[ScreenHistory.Count - 1] != top))
                     ScreenHistory.Add(top);
                 if (top == "Loading")
-                {
-                    FieldInfo progress = typeof(LoadingScreen).GetField("mRockGenerationProgress", BindingFlags.Instance | BindingFlags.NonPublic);
-                    LoadingProgress.Add((float)progress.GetValue(UIManager.sActiveScreens[0]));
-                }
+                    LoadingProgress.Add(Field<float>(UIManager.sActiveScreens[0], "mRockGenerationProgress"));
 
                 // Only the steps queued before this frame: a wait that queues its check again has
                 // it run on the next frame.

@@ -22,11 +22,6 @@ namespace LorreNor.KingSwing.Tests
         private readonly List<IGameComponent> mAdded = new List<IGameComponent>();
         private KingSwing mGame;
 
-        private static string ScoreFile
-        {
-            get { return Path.Combine(GameHarness.ConfigFolder, "King Swing", "Highscores.txt"); }
-        }
-
         #endregion
 
         #region Tests
@@ -47,7 +42,7 @@ namespace LorreNor.KingSwing.Tests
 
             TopScoreEntry first = GameHarness.OnGame(() => scores.GetScores(HighscoreTable.TimeAttack, HighscoreTableFilter.Local, 10, 0).Entries[0]);
             Assert.Equal(("Player", score), (first.Gamertag, first.Score));
-            Assert.True(File.Exists(ScoreFile));
+            Assert.True(File.Exists(GameHarness.ScoreFile));
 
             // The next start: a new manager chooses the device and loads the file, as the title does.
             HighscoreManager next = NewManager(true);
@@ -64,8 +59,8 @@ namespace LorreNor.KingSwing.Tests
             try
             {
                 // Cut short by one byte, as a write broken off would leave it.
-                byte[] saved = File.ReadAllBytes(ScoreFile);
-                File.WriteAllBytes(ScoreFile, saved.Take(saved.Length - 1).ToArray());
+                byte[] saved = File.ReadAllBytes(GameHarness.ScoreFile);
+                File.WriteAllBytes(GameHarness.ScoreFile, saved.Take(saved.Length - 1).ToArray());
 
                 HighscoreManager next = NewManager(true);
                 foreach (HighscoreTable table in new[] { HighscoreTable.Endless, HighscoreTable.TimeAttack, HighscoreTable.Ropes })
@@ -165,17 +160,17 @@ namespace LorreNor.KingSwing.Tests
             try
             {
                 // No console is found here, so a round started ends at the next Update, saving.
-                File.Delete(ScoreFile);
+                File.Delete(GameHarness.ScoreFile);
                 GameHarness.OnGame(() => manager.mSyncManager.start(null, manager.mScores));
-                GameHarness.WaitFor(() => File.Exists(ScoreFile), "the round to end with a save");
+                GameHarness.WaitFor(() => File.Exists(GameHarness.ScoreFile), "the round to end with a save");
 
                 // EXIT: stop ends the running round, then calls back (the game's Exit).
-                File.Delete(ScoreFile);
+                File.Delete(GameHarness.ScoreFile);
                 bool savedBeforeCallback = GameHarness.OnGame(() =>
                 {
                     bool saved = false;
                     manager.mSyncManager.start(null, manager.mScores);
-                    manager.mSyncManager.stop(() => saved = File.Exists(ScoreFile), true);
+                    manager.mSyncManager.stop(() => saved = File.Exists(GameHarness.ScoreFile), true);
                     return saved;
                 });
                 Assert.True(savedBeforeCallback);

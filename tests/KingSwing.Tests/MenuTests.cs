@@ -33,7 +33,7 @@ namespace LorreNor.KingSwing.Tests
                 "GAME MODES: select a game mode", "HIGH SCORES: view the high scores",
                 "OPTIONS: change game settings", "HOW TO PLAY: learn how to play king swing",
                 "CREDITS: credits", "EXIT: exit king swing"
-            }, GameHarness.OnGame(() => Field<List<MenuEntry>>(menu, "mMenuEntries").Select(e => e.Text + ": " + e.Description).ToArray()));
+            }, GameHarness.OnGame(() => GameHarness.Field<List<MenuEntry>>(menu, "mMenuEntries").Select(e => e.Text + ": " + e.Description).ToArray()));
             GameHarness.Press(Buttons.DPadUp);
             Assert.Equal(5, GameHarness.OnGame(() => menu.SelectedIndex));
             // The move's sound, once it has played, leaves the pool with its instance disposed.
@@ -135,23 +135,23 @@ namespace LorreNor.KingSwing.Tests
                 using (GameHarness.FullGame())
                 {
                     Screen screen = Choose(1, "HighScore");
-                    Assert.Equal(1, GameHarness.OnGame(() => Field<int>(screen, "mSelectedGroupIndex")));
+                    Assert.Equal(1, GameHarness.OnGame(() => GameHarness.Field<int>(screen, "mSelectedGroupIndex")));
 
                     GameHarness.Press(Buttons.DPadRight);
-                    Assert.Equal(1, GameHarness.OnGame(() => Field<int>(screen, "mSelectedTableIndex")));
+                    Assert.Equal(1, GameHarness.OnGame(() => GameHarness.Field<int>(screen, "mSelectedTableIndex")));
                     GameHarness.Press(Buttons.RightTrigger);
-                    Assert.Equal(150, GameHarness.OnGame(() => Field<TopScorePage>(screen, "mGlobalTimeAttackScores").Entries[0].Score));
+                    Assert.Equal(150, GameHarness.OnGame(() => GameHarness.Field<TopScorePage>(screen, "mGlobalTimeAttackScores").Entries[0].Score));
                     GameHarness.Press(Buttons.RightTrigger);
                     GameHarness.Press(Buttons.RightTrigger);
-                    Assert.Equal(2, GameHarness.OnGame(() => Field<int>(screen, "mPageIndex")));
+                    Assert.Equal(2, GameHarness.OnGame(() => GameHarness.Field<int>(screen, "mPageIndex")));
                     GameHarness.Press(Buttons.LeftTrigger);
-                    Assert.Equal(1, GameHarness.OnGame(() => Field<int>(screen, "mPageIndex")));
+                    Assert.Equal(1, GameHarness.OnGame(() => GameHarness.Field<int>(screen, "mPageIndex")));
 
                     // Up picks the group row; a switch there shows MY SCORES from its first page.
                     GameHarness.Press(Buttons.DPadUp);
                     GameHarness.Press(Buttons.DPadRight);
-                    Assert.Equal(2, GameHarness.OnGame(() => Field<int>(screen, "mSelectedGroupIndex")));
-                    Assert.Equal(0, GameHarness.OnGame(() => Field<int>(screen, "mPageIndex")));
+                    Assert.Equal(2, GameHarness.OnGame(() => GameHarness.Field<int>(screen, "mSelectedGroupIndex")));
+                    Assert.Equal(0, GameHarness.OnGame(() => GameHarness.Field<int>(screen, "mPageIndex")));
 
                     GameHarness.Press(Buttons.B);
                     GameHarness.WaitActive("Main Menu");
@@ -181,7 +181,7 @@ namespace LorreNor.KingSwing.Tests
             try
             {
                 Screen options = Choose(2, "Options");
-                while (GameHarness.OnGame(() => Field<int>(options, "mSelectedIndex")) != 0)
+                while (GameHarness.OnGame(() => GameHarness.Field<int>(options, "mSelectedIndex")) != 0)
                     GameHarness.Press(Buttons.DPadDown);
 
                 // Master stands full: right does nothing, left takes a tenth.
@@ -339,18 +339,7 @@ namespace LorreNor.KingSwing.Tests
 
         private static SoundEffectInstance Source(SoundInstance sound)
         {
-            return (SoundEffectInstance)typeof(SoundInstance).GetField("SourceInstance", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sound);
-        }
-
-        /// <summary>
-        /// Reads a private field of a screen or of one of its base classes.
-        /// </summary>
-        private static T Field<T>(object target, string name)
-        {
-            Type type = target.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
-                type = type.BaseType;
-            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+            return GameHarness.Field<SoundEffectInstance>(sound, "SourceInstance");
         }
 
         #endregion

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -389,7 +388,7 @@ namespace LorreNor.KingSwing.Tests
             TopScoreEntry[] scores = Game(() => KingSwing.ScoreManager.GetScores(HighscoreTable.Endless, HighscoreTableFilter.Local, 100, 0).Entries);
             // Share and high scores both saved the run; the table holds it once.
             Assert.Single(scores, entry => entry != null && entry.Score == (int)distance);
-            Assert.True(File.GetLastWriteTimeUtc(Path.Combine(GameHarness.ConfigFolder, "King Swing", "Highscores.txt")) >= chosen);
+            Assert.True(File.GetLastWriteTimeUtc(GameHarness.ScoreFile) >= chosen);
         }
 
         #endregion
@@ -418,12 +417,12 @@ namespace LorreNor.KingSwing.Tests
 
         private static T RopeField<T>(string field)
         {
-            return (T)typeof(Rope).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayManager.Rope);
+            return GameHarness.Field<T>(GameplayManager.Rope, field);
         }
 
         private static IEnumerable<T> Pooled<T>(object owner, string pool) where T : IPoolable, new()
         {
-            Pool<T> items = (Pool<T>)owner.GetType().GetField(pool, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+            Pool<T> items = GameHarness.Field<Pool<T>>(owner, pool);
             for (int i = 0; i < items.Count; i++)
                 yield return items[i];
         }
@@ -450,7 +449,7 @@ namespace LorreNor.KingSwing.Tests
         /// </summary>
         private static IEnumerable<Rock> VisibleRocks()
         {
-            IList chunks = (IList)typeof(RockManager).GetField("mVisibleChunks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayManager.RockManager);
+            IList chunks = GameHarness.Field<IList>(GameplayManager.RockManager, "mVisibleChunks");
             foreach (Chunk chunk in chunks)
                 for (int i = 0; i < chunk.Count; i++)
                     foreach (Rock rock in chunk[i].Rocks)
